@@ -2,7 +2,6 @@ using System;
 
 using GlasshouseEngine.GameScreens;
 using GlasshouseEngine.Managers;
-using GlasshouseEngine.Physics;
 using GlasshouseEngine.UI;
 
 using Microsoft.Xna.Framework;

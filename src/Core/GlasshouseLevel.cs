@@ -11,11 +11,8 @@ using GlasshouseEngine.Textures;
 using GlasshouseEngine.Lights;
 using GlasshouseEngine.Managers;
 using GlasshouseEngine.Models;
-using GlasshouseEngine.Primitives3D;
 using GlasshouseEngine.SceneObject;
 using GlasshouseEngine.Settings;
-using GlasshouseEngine.UI.Screens;
-using GlasshouseEngine.Utility;
 using GlasshouseShared;
 using JigLibX.Physics;
 using JigLibX.Utils;
@@ -328,7 +325,7 @@ namespace GlasshouseEngine.Core
             var light = new Lights.Light(position, new Color(node.LightColor), node.Name);
             
             if(node.LightType == "spotLight")
-                light.LightType = LightType.SpotLight;
+                light.LightType = (int)Lights.Light.eLightType.Spot;
 
             light.OuterCone = MathHelper.ToRadians(node.OuterCone);
             light.InnerCone = MathHelper.ToRadians(node.InnerCone);

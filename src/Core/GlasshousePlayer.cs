@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using GlasshouseEngine.Component;
 using GlasshouseEngine.Interfaces;
 using GlasshouseEngine.Managers;
 using GlasshouseEngine.SceneObject;
-using GlasshouseShared.InfoStores;
 using GlasshouseEngine.Events;
 using JigLibX.Collision;
 using JigLibX.Geometry;

@@ -68,22 +68,22 @@ namespace GlasshouseEngine.Core
 
             #region add Lines
             var point = sentryGunTurret.Position;
-            _laserLines.Add(LineManagerAlwaysOn.AddLine(point, aimFront, Color.Red, null, true));
+            _laserLines.Add(GlasshouseEngine.LineManagerAlwaysOn.AddLine(point, aimFront, Color.Red, null, true));
 
             point.Y += 0.005f;
-            _laserLines.Add(LineManagerAlwaysOn.AddLine(point, aimFront, Color.Red, null, true));
+            _laserLines.Add(GlasshouseEngine.LineManagerAlwaysOn.AddLine(point, aimFront, Color.Red, null, true));
 
             point.Y -= 2*0.005f;
-            _laserLines.Add(LineManagerAlwaysOn.AddLine(point, aimFront, Color.Red, null, true));
+            _laserLines.Add(GlasshouseEngine.LineManagerAlwaysOn.AddLine(point, aimFront, Color.Red, null, true));
 
             point = sentryGunTurret.Position;
             point.X += 0.005f;
-            _laserLines.Add(LineManagerAlwaysOn.AddLine(point, aimFront, Color.Red, null, true));
+            _laserLines.Add(GlasshouseEngine.LineManagerAlwaysOn.AddLine(point, aimFront, Color.Red, null, true));
 
             point.X -= 2*0.005f;
-            _laserLines.Add(LineManagerAlwaysOn.AddLine(point, aimFront, Color.Red, null, true));
+            _laserLines.Add(GlasshouseEngine.LineManagerAlwaysOn.AddLine(point, aimFront, Color.Red, null, true));
 
-            LineManager.AddLine(sentryGunTurret.Position, sentryGunTurret.Position + defaultDirection);
+            GlasshouseEngine.LineManager.AddLine(sentryGunTurret.Position, sentryGunTurret.Position + defaultDirection);
             #endregion
 
             IntervalManager.SetTimeout(() => { IsArmed = true; }, 1000);

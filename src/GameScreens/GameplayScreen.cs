@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using GlasshouseEngine.Effects;
-using GlasshouseEngine.Texture;
 using GlasshouseEngine.UI.Controls;
 using GlasshouseEngine.UI;
 using GlasshouseEngine.Settings;

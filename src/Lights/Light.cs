@@ -9,6 +9,12 @@ namespace GlasshouseEngine.Lights
 {
     public class Light : IUniqueName
     {
+        public enum eLightType
+        {
+            Point,
+            Spot
+        }
+
         Vector4 positionValue;
         Color colorValue = Color.White;
         float rangeValue = 30;

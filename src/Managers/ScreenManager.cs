@@ -128,7 +128,7 @@ namespace GlasshouseEngine.Managers
                 currentScreen.Update( gameTime, touchable, otherScreenHasFocus );
 
                 // If the current screen is either running or transitioning, update it
-                if ( currentScreen.ScreenState == ScreenState.Transitioning || currentScreen.ScreenState == ScreenState.Active )
+                if ( currentScreen.ScreenState == ScreenState.TransitionOn || currentScreen.ScreenState == ScreenState.Active )
                 {
                     if ( !currentScreen.IgnoreInput && !touchable )
                     {

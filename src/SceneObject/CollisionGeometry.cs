@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using GlasshouseEngine.Texture;
 using GlasshouseEngine.Interfaces;
 using JigLibX.Collision;
 using JigLibX.Geometry;

@@ -314,7 +314,7 @@ namespace GlasshouseEngine.SceneObject
         {
             // Bounding box
             BoundingBox bb = GetDefaultBoundingBox();
-            LineManager.AddBox(bb, Color.Orange, this);
+            GlasshouseEngine.LineManager.AddBox(bb, Color.Orange, this);
             AddBoundingBox(bb);
 
         }
@@ -398,7 +398,7 @@ namespace GlasshouseEngine.SceneObject
 
             _body.MoveTo(Position, Body.Orientation);
             Vector3[] cornerPoints = BoundingBoxHelper.JigLibBoxToXNACorners(box);
-            LineManager.AddBox(cornerPoints, Color.Orange, this);
+            GlasshouseEngine.LineManager.AddBox(cornerPoints, Color.Orange, this);
         }
 
         // Debug 
@@ -412,7 +412,7 @@ namespace GlasshouseEngine.SceneObject
                 Box box = _skin.GetPrimitiveLocal(i) as Box;
                 Vector3[] cornerPoints;
                 box.GetCornerPoints(out cornerPoints);
-                LineManager.AddBox(BoundingBoxHelper.JigLibCornersToXNA(cornerPoints), c, this);
+                GlasshouseEngine.LineManager.AddBox(BoundingBoxHelper.JigLibCornersToXNA(cornerPoints), c, this);
             }
         }
 
@@ -625,7 +625,7 @@ namespace GlasshouseEngine.SceneObject
         {
             Skin.RemoveAllPrimitives();
             _boundingBoxes.Clear();
-            LineManager.ClearList(this);
+            GlasshouseEngine.LineManager.ClearList(this);
         }
 
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using GlasshouseEngine.Interfaces;
 using GlasshouseEngine.Managers;
-using GlasshouseEngine.SceneObject._3D;
 using JigLibX.Math;
 
 namespace GlasshouseEngine.SceneObject

@@ -19,6 +19,11 @@ namespace GlasshouseEngine.Settings {
 			get { return Path.Combine(ContentDirectory, "Shaders"); }
 		}
 
+		/// <summary>
+		/// The models folder under Content, in the relative form of model names ("Content/Models/...").
+		/// </summary>
+		public const string ModelDir = "Models/";
+
 		public static string ModelDirectory {
 			get { return Path.Combine(ContentDirectory, "Models"); }
 		}

@@ -6,9 +6,7 @@ using Microsoft.Xna.Framework;
 using JigLibX.Collision;
 using JigLibX.Geometry;
 using JigLibX.Physics;
-using GlasshouseEngine.SceneObject.Lights;
 using GlasshouseEngine.Helpers;
-using GlasshouseEngine.SceneObject.Renderables;
 
 
 namespace GlasshouseEngine.SceneObject.SceneGraph

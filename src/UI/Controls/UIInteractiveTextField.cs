@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using GlasshouseEngine.Managers;
 using GlasshouseEngine.Settings;
-using GlasshouseEngine.Utility;
 
 namespace GlasshouseEngine.UI.Controls
 {

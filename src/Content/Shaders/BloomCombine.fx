@@ -1,0 +1,1 @@
+// Placeholder: the shader source is missing; the graphics stand-in draws no 3D.

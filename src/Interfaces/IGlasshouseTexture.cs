@@ -1,0 +1,19 @@
+using Microsoft.Xna.Framework.Graphics;
+
+namespace GlasshouseEngine.Interfaces
+{
+    public interface IGlasshouseTexture
+    {
+        #region Variables
+
+        string FileName { get; }
+
+        Texture BaseTexture { get; }
+
+        bool ReadyToRender { get; }
+
+        #endregion
+
+        void LoadContent();
+    }
+}

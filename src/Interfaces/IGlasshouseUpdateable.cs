@@ -1,0 +1,9 @@
+using Microsoft.Xna.Framework;
+
+namespace GlasshouseEngine.Interfaces
+{
+    public interface IGlasshouseUpdateable
+    {
+        void Update(GameTime gameTime);
+    }
+}

@@ -1,0 +1,7 @@
+namespace GlasshouseEngine.Interfaces
+{
+    public interface IUniqueName
+    {
+        string Name { get; set; }
+    }
+}

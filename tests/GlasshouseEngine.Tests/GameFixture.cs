@@ -1,0 +1,190 @@
+using System;
+using System.Linq;
+using System.Threading;
+using Form = System.Windows.Forms.Form;
+using Control = System.Windows.Forms.Control;
+using GlasshouseEngine.GameScreens;
+using GlasshouseEngine.Managers;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace GlasshouseEngine.Tests
+{
+    /// <summary>
+    /// Starts the game once, as Program does, on a thread of its own, and runs each test step on
+    /// that thread between frames. Keys and mouse reach the game through its InputManager: a test
+    /// component in the loop stands in for the keyboard and mouse it would poll.
+    /// </summary>
+    public class GameFixture : IDisposable
+    {
+        private readonly Thread _thread;
+        private readonly ManualResetEventSlim _started = new ManualResetEventSlim();
+        private GlasshouseEngine _game;
+        private Form _form;
+        private InputDriver _driver;
+        private Exception _failure;
+
+        public GameFixture()
+        {
+            _thread = new Thread(RunGame);
+            _thread.SetApartmentState(ApartmentState.STA);
+            _thread.IsBackground = true;
+            _thread.Start();
+            _started.Wait(TimeSpan.FromSeconds(60));
+            if (_failure != null)
+                throw _failure;
+            WaitFor(() => ScreenManager.GetScreens().OfType<MainMenuScreen>().Any(), 30000);
+            Do(() => global::GlasshouseEngine.GlasshouseEngine.Input.Enabled = false);
+        }
+
+        private void RunGame()
+        {
+            try
+            {
+                using (_game = new GlasshouseEngine())
+                {
+                    _form = (Form)Control.FromHandle(_game.Window.Handle);
+                    _driver = new InputDriver(_game);
+                    _game.Components.Add(_driver);
+                    _started.Set();
+                    _game.Run();
+                }
+            }
+            catch (Exception e)
+            {
+                _failure = e;
+                _started.Set();
+            }
+        }
+
+        public GlasshouseEngine Game
+        {
+            get { return _game; }
+        }
+
+        public int Frame
+        {
+            get { return _driver.Frame; }
+        }
+
+        public T Do<T>(Func<T> step)
+        {
+            if (_failure != null)
+                throw _failure;
+            return (T)_form.Invoke(step);
+        }
+
+        public void Do(Action step)
+        {
+            Do(() => { step(); return true; });
+        }
+
+        public void Frames(int count)
+        {
+            int end = Frame + count;
+            WaitFor(() => Frame >= end, 10000 + count * 100);
+        }
+
+        public void WaitFor(Func<bool> condition, int timeoutMs)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
+            while (!Do(condition))
+            {
+                Assert.True(DateTime.Now < end, "timed out waiting for the game");
+                Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>
+        /// Holds the keys down from the next frame until Release.
+        /// </summary>
+        public void Hold(params Keys[] keys)
+        {
+            Do(() => _driver.Keys = new KeyboardState(keys));
+            Frames(2);
+        }
+
+        public void Release()
+        {
+            Hold();
+        }
+
+        public void Press(params Keys[] keys)
+        {
+            Hold(keys);
+            Release();
+        }
+
+        /// <summary>
+        /// Moves the cursor to a point of the window, then presses and releases the left button.
+        /// </summary>
+        public void Click(int x, int y)
+        {
+            MoveMouse(x, y, ButtonState.Released);
+            MoveMouse(x, y, ButtonState.Pressed);
+            MoveMouse(x, y, ButtonState.Released);
+        }
+
+        public void MoveMouse(int x, int y, ButtonState left)
+        {
+            Do(() => _driver.Mouse = new MouseState(x, y, 0, left, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
+            Frames(2);
+        }
+
+        /// <summary>
+        /// Brings the game back to the main menu, as after a start.
+        /// </summary>
+        public void ToMainMenu()
+        {
+            Do(() =>
+            {
+                _driver.Keys = new KeyboardState();
+                ScreenManager.RemoveAllScreens();
+                ScreenManager.AddScreen(new BackgroundScreen());
+                ScreenManager.AddScreen(new MainMenuScreen());
+            });
+            WaitFor(() => ScreenManager.GetScreens().Last().ScreenState == ScreenState.Active, 10000);
+        }
+
+        public void Dispose()
+        {
+            if (_failure == null && _thread.IsAlive)
+            {
+                Do(() => _game.Exit());
+                _thread.Join(10000);
+            }
+        }
+
+        /// <summary>
+        /// Runs last in each frame: counts frames and hands the InputManager the test's keys and
+        /// mouse for the next frame, as its own polling would.
+        /// </summary>
+        private class InputDriver : GameComponent
+        {
+            public KeyboardState Keys;
+            public MouseState Mouse;
+            public int Frame;
+
+            public InputDriver(Game game)
+                : base(game)
+            {
+            }
+
+            public override void Update(GameTime gameTime)
+            {
+                InputManager input = global::GlasshouseEngine.GlasshouseEngine.Input;
+                input.LastKeyboardState = input.CurrentKeyboardState;
+                input.CurrentKeyboardState = Keys;
+                input.LastMouseState = input.CurrentMouseState;
+                input.CurrentMouseState = Mouse;
+                Frame++;
+            }
+        }
+    }
+
+    [CollectionDefinition("Game")]
+    public class GameCollection : ICollectionFixture<GameFixture>
+    {
+    }
+}
