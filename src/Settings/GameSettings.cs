@@ -69,7 +69,7 @@ namespace GlasshouseEngine.Settings
         public bool Bloom
         {
             get { return _bloom; }
-            set { _bloom = value; }
+            set { if (_bloom != value) _needSave = true; _bloom = value; }
         }
 
         private bool _highDetail = true;

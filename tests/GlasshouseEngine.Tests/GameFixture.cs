@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Form = System.Windows.Forms.Form;
 using Control = System.Windows.Forms.Control;
@@ -20,7 +22,7 @@ namespace GlasshouseEngine.Tests
     {
         private readonly Thread _thread;
         private readonly ManualResetEventSlim _started = new ManualResetEventSlim();
-        private GlasshouseEngine _game;
+        private TestGame _game;
         private Form _form;
         private InputDriver _driver;
         private Exception _failure;
@@ -42,7 +44,7 @@ namespace GlasshouseEngine.Tests
         {
             try
             {
-                using (_game = new GlasshouseEngine())
+                using (_game = new TestGame())
                 {
                     _form = (Form)Control.FromHandle(_game.Window.Handle);
                     _driver = new InputDriver(_game);
@@ -58,9 +60,14 @@ namespace GlasshouseEngine.Tests
             }
         }
 
-        public GlasshouseEngine Game
+        public TestGame Game
         {
             get { return _game; }
+        }
+
+        public Form Window
+        {
+            get { return _form; }
         }
 
         public int Frame
@@ -147,12 +154,42 @@ namespace GlasshouseEngine.Tests
             WaitFor(() => ScreenManager.GetScreens().Last().ScreenState == ScreenState.Active, 10000);
         }
 
+        public GameScreen Top
+        {
+            get { return Do(() => ScreenManager.GetScreens().Last()); }
+        }
+
+        internal static List<MenuEntry> Entries(MenuScreen screen)
+        {
+            return (List<MenuEntry>)typeof(MenuScreen).GetField("_menuEntries", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+        }
+
+        /// <summary>
+        /// Clicks a menu entry of the top screen.
+        /// </summary>
+        public void ClickEntry(string text)
+        {
+            Rectangle rect = Do(() => Entries((MenuScreen)ScreenManager.GetScreens().Last()).First(e => e.Message == text).Rect);
+            Click(rect.X + 3, rect.Y + 3);
+        }
+
         public void Dispose()
         {
             if (_failure == null && _thread.IsAlive)
             {
                 Do(() => _game.Exit());
                 _thread.Join(10000);
+            }
+        }
+
+        /// <summary>
+        /// The game as Program starts it, with a way to run its start-up screens again.
+        /// </summary>
+        public class TestGame : GlasshouseEngine
+        {
+            public void BeginRunAgain()
+            {
+                BeginRun();
             }
         }
 

@@ -31,7 +31,7 @@ namespace GlasshouseEngine.Tests
             var pairs = new TweenPairs();
             pairs.Add("Position", new Vector3(10, -4, 2));
             pairs.Add("Alpha", 1f);
-            var tween = new Tweener(target, pairs, TweenManager.easeOutQuad, 500, 100);
+            var tween = new Tweener(target, pairs, TweenManager.easeOutQuad, 2000, 1000);
             tween.OnComplete = t => completed = true;
 
             _game.Do(() => global::GlasshouseEngine.GlasshouseEngine.TweenManager.Add(tween));

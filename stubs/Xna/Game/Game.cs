@@ -319,12 +319,16 @@ namespace Microsoft.Xna.Framework
             UnloadContent();
         }
 
+        // Closes the window; the loop stops once it is closed.
         public void Exit()
         {
-            _exitRequested = true;
             if (_running && _form.IsHandleCreated && !_form.IsDisposed)
             {
                 _form.BeginInvoke(new MethodInvoker(delegate { _form.Close(); }));
+            }
+            else
+            {
+                _exitRequested = true;
             }
         }
 
