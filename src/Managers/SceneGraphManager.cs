@@ -53,6 +53,7 @@ namespace GlasshouseEngine.Managers
             _flatNodeList = new List<SceneObjectNode>();
             _flatSceneObjectList = new List<GlasshouseSceneObject>();
             _forces = new List<LocalizedForce>();
+            _sentryGunList = new List<GlasshouseSentryGun>();
             #endregion
         }
 

@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading;
 using Form = System.Windows.Forms.Form;
 using Control = System.Windows.Forms.Control;
+using GlasshouseEngine.Core;
 using GlasshouseEngine.GameScreens;
 using GlasshouseEngine.Managers;
 using Microsoft.Xna.Framework;
@@ -133,6 +134,11 @@ namespace GlasshouseEngine.Tests
             MoveMouse(x, y, ButtonState.Released);
         }
 
+        public void SetMouse(MouseState mouse)
+        {
+            _driver.Mouse = mouse;
+        }
+
         public void MoveMouse(int x, int y, ButtonState left)
         {
             Do(() => _driver.Mouse = new MouseState(x, y, 0, left, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
@@ -173,6 +179,37 @@ namespace GlasshouseEngine.Tests
             Click(rect.X + 3, rect.Y + 3);
         }
 
+        /// <summary>
+        /// Starts a level as the menus do (the manifest's first when none is named) and waits until
+        /// play starts as its title fades.
+        /// </summary>
+        public GlasshouseGame Play(string level = null, bool developerCommentary = false)
+        {
+            ToMainMenu();
+            Do(() =>
+            {
+                global::GlasshouseEngine.GlasshouseEngine.IsDeveloperCommentary = developerCommentary;
+                ScreenManager.RemoveAllScreens();
+                LoadingScreen.Load(true, level == null ? new GameplayScreen() : new GameplayScreen(level));
+            });
+            WaitFor(() => Gameplay != null && Gameplay.GGame != null && Gameplay.GGame.Enabled, 20000);
+            WaitFor(() => !ScreenManager.GetScreens().OfType<TitleScreen>().Any(), 5000);
+            return Gameplay.GGame;
+        }
+
+        public GameplayScreen Gameplay
+        {
+            get { return Do(() => ScreenManager.GetScreens().OfType<GameplayScreen>().FirstOrDefault()); }
+        }
+
+        /// <summary>
+        /// The names of the sound cues the game has played, newest last.
+        /// </summary>
+        public List<string> Cues
+        {
+            get { return _driver.Cues; }
+        }
+
         public void Dispose()
         {
             if (_failure == null && _thread.IsAlive)
@@ -202,6 +239,8 @@ namespace GlasshouseEngine.Tests
             public KeyboardState Keys;
             public MouseState Mouse;
             public int Frame;
+            public readonly List<string> Cues = new List<string>();
+            private readonly HashSet<AudioManager.Cue3D> _heard = new HashSet<AudioManager.Cue3D>();
 
             public InputDriver(Game game)
                 : base(game)
@@ -215,6 +254,12 @@ namespace GlasshouseEngine.Tests
                 input.CurrentKeyboardState = Keys;
                 input.LastMouseState = input.CurrentMouseState;
                 input.CurrentMouseState = Mouse;
+                foreach (AudioManager.Cue3D cue in AudioManager.ActiveCues)
+                {
+                    if (_heard.Add(cue))
+                        Cues.Add(cue.Name);
+                }
+                _heard.IntersectWith(AudioManager.ActiveCues);
                 Frame++;
             }
         }
