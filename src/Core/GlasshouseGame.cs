@@ -393,6 +393,7 @@ namespace GlasshouseEngine.Core
         {
             GlasshouseSaveGame.Load(levelName);
             GlasshouseLevelManifestItem item = _levelManifest.GetLevelWithName(GlasshouseSaveGame.Default.CurrentLevel);
+            _currentLevel = _levelManifest.Items.IndexOf(item);
             LoadLevel(item);
         }
 

@@ -175,6 +175,7 @@ namespace GlasshouseEngine.Tests
         /// </summary>
         public void ClickEntry(string text)
         {
+            WaitFor(() => ScreenManager.GetScreens().Last().ScreenState == ScreenState.Active, 5000);
             Rectangle rect = Do(() => Entries((MenuScreen)ScreenManager.GetScreens().Last()).First(e => e.Message == text).Rect);
             Click(rect.X + 3, rect.Y + 3);
         }
