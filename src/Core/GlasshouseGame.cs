@@ -215,6 +215,10 @@ namespace GlasshouseEngine.Core
             {
                 LoadGame();
             }
+            if (input.KeyboardKeyJustPressed(Keys.OemTilde) && input.Enabled)
+            {
+                GlasshouseEngine.ToggleConsole();
+            }
             if (_isActive)
             {
                 Player.HandleInput(input);

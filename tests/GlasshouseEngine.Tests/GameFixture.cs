@@ -38,7 +38,6 @@ namespace GlasshouseEngine.Tests
             if (_failure != null)
                 throw _failure;
             WaitFor(() => ScreenManager.GetScreens().OfType<MainMenuScreen>().Any(), 30000);
-            Do(() => global::GlasshouseEngine.GlasshouseEngine.Input.Enabled = false);
         }
 
         private void RunGame()
@@ -49,7 +48,7 @@ namespace GlasshouseEngine.Tests
                 {
                     _form = (Form)Control.FromHandle(_game.Window.Handle);
                     _driver = new InputDriver(_game);
-                    _game.Components.Add(_driver);
+                    _game.Components.Insert(_game.Components.IndexOf(global::GlasshouseEngine.GlasshouseEngine.Input) + 1, _driver);
                     _started.Set();
                     _game.Run();
                 }
@@ -232,8 +231,8 @@ namespace GlasshouseEngine.Tests
         }
 
         /// <summary>
-        /// Runs last in each frame: counts frames and hands the InputManager the test's keys and
-        /// mouse for the next frame, as its own polling would.
+        /// Runs after the InputManager in each frame: counts frames and, while the InputManager
+        /// takes input, puts the test's keys and mouse in place of what it polled.
         /// </summary>
         private class InputDriver : GameComponent
         {
@@ -251,10 +250,11 @@ namespace GlasshouseEngine.Tests
             public override void Update(GameTime gameTime)
             {
                 InputManager input = global::GlasshouseEngine.GlasshouseEngine.Input;
-                input.LastKeyboardState = input.CurrentKeyboardState;
-                input.CurrentKeyboardState = Keys;
-                input.LastMouseState = input.CurrentMouseState;
-                input.CurrentMouseState = Mouse;
+                if (input.Enabled)
+                {
+                    input.CurrentKeyboardState = Keys;
+                    input.CurrentMouseState = Mouse;
+                }
                 foreach (AudioManager.Cue3D cue in AudioManager.ActiveCues)
                 {
                     if (_heard.Add(cue))

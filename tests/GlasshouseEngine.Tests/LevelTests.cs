@@ -94,10 +94,8 @@ namespace GlasshouseEngine.Tests
             {
                 Rectangle window = _game.Game.Window.ClientBounds;
                 Mouse.SetPosition(window.Width / 2 + 100, window.Height / 2);
-                global::GlasshouseEngine.GlasshouseEngine.Input.Enabled = true;
             });
-            _game.Frames(1);
-            _game.Do(() => global::GlasshouseEngine.GlasshouseEngine.Input.Enabled = false);
+            _game.Frames(2);
             Vector3 after = _game.Do(() => CameraManager.ActiveCamera.ViewDir);
             Assert.True(after.X > before.X + 0.1f, "moving the mouse right turns the view right");
         }

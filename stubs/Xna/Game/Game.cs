@@ -184,6 +184,25 @@ namespace Microsoft.Xna.Framework
             _game.SetActive(false);
         }
 
+        // Windows gives the focus back to a window when a window it owns hides; without a window
+        // manager, do that here.
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            foreach (Form owned in OwnedForms)
+            {
+                Form form = owned;
+                form.VisibleChanged += delegate
+                {
+                    if (!form.Visible && !Focused)
+                    {
+                        Activate();
+                        Focus();
+                    }
+                };
+            }
+        }
+
         protected override void OnPaintBackground(PaintEventArgs e)
         {
         }
