@@ -174,7 +174,11 @@ namespace GlasshouseEngine.Tests
         /// </summary>
         public void ClickEntry(string text)
         {
-            WaitFor(() => ScreenManager.GetScreens().Last().ScreenState == ScreenState.Active, 5000);
+            WaitFor(() =>
+            {
+                var menu = ScreenManager.GetScreens().Last() as MenuScreen;
+                return menu != null && menu.ScreenState == ScreenState.Active && Entries(menu).Any(e => e.Message == text);
+            }, 5000);
             Rectangle rect = Do(() => Entries((MenuScreen)ScreenManager.GetScreens().Last()).First(e => e.Message == text).Rect);
             Click(rect.X + 3, rect.Y + 3);
         }
@@ -203,11 +207,19 @@ namespace GlasshouseEngine.Tests
         }
 
         /// <summary>
-        /// The names of the sound cues the game has played, newest last.
+        /// Clears the names of the sound cues the game has played.
         /// </summary>
-        public List<string> Cues
+        public void ClearCues()
         {
-            get { return _driver.Cues; }
+            Do(() => _driver.Cues.Clear());
+        }
+
+        /// <summary>
+        /// Waits until the game plays a cue whose name starts so.
+        /// </summary>
+        public void WaitForCue(string name)
+        {
+            WaitFor(() => _driver.Cues.Any(c => c.StartsWith(name)), 5000);
         }
 
         public void Dispose()

@@ -168,11 +168,12 @@ namespace GlasshouseEngine.Tests
         {
             GlasshouseGame game = _game.Play();
             GlasshouseSceneObject cube = Object("MagCube1");
-            _game.Do(() => { _game.Cues.Clear(); cube.Position = new Vector3(8, 6, -30); });
+            _game.ClearCues();
+            _game.Do(() => cube.Position = new Vector3(8, 6, -30));
             _game.WaitFor(() => cube.Position.Y < 1.2f, 5000);
             _game.Frames(30);
             Assert.Equal(1f, PositionOf("MagCube1").Y, 1);
-            Assert.Contains(_game.Cues, c => c.StartsWith("BoxHit"));
+            _game.WaitForCue("BoxHit");
 
             PlaceAndLook(game, new Vector3(8, 2.5f, -25), 0, -17);
             HoldMouse(ButtonState.Released, ButtonState.Pressed, 90);
@@ -192,11 +193,11 @@ namespace GlasshouseEngine.Tests
             _game.Frames(30);
             Assert.Equal(100, _game.Do(() => game.Player.PlayerLife));
 
-            _game.Do(() => _game.Cues.Clear());
+            _game.ClearCues();
             PlaceAndLook(game, new Vector3(0, 2.5f, -25), 0, 0);
             _game.WaitFor(() => game.Player.PlayerLife < 100, 5000);
-            Assert.Contains("SentryGunLockedOn", _game.Cues);
-            Assert.Contains("SentryGunFire", _game.Cues);
+            _game.WaitForCue("SentryGunLockedOn");
+            _game.WaitForCue("SentryGunFire");
             var laser = _game.Do(() => ((System.Collections.Generic.List<Line>)typeof(GlasshouseSentryGun)
                 .GetField("_laserLines", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(gun))[0]);
             _game.WaitFor(() => laser.EndPoint.X < -19 && System.Math.Abs(laser.EndPoint.Z + 25) < 1, 3000);
@@ -231,11 +232,11 @@ namespace GlasshouseEngine.Tests
                 System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(_game.Gameplay)).Settings);
             float intensity = _game.Do(() => bloom.BloomIntensity);
             GlasshouseLevel level = _game.Do(() => game.Level);
-            _game.Do(() => _game.Cues.Clear());
+            _game.ClearCues();
 
             PlaceAndLook(game, new Vector3(14, 2.5f, -6), 0, 0);
             _game.WaitFor(() => !game.Player.IsAlive, 5000);
-            Assert.Contains("Death", _game.Cues);
+            _game.WaitForCue("Death");
             _game.WaitFor(() => bloom.BloomIntensity != intensity, 2000);
 
             _game.WaitFor(() => game.Level != level && game.Player.IsAlive, 10000);
@@ -294,11 +295,11 @@ namespace GlasshouseEngine.Tests
         public void APlatformLiftedByItsEventCarriesThePlayerAndCompletesIntoTheNextEvent()
         {
             GlasshouseGame game = _game.Play();
-            _game.Do(() => _game.Cues.Clear());
+            _game.ClearCues();
             PlaceAndLook(game, new Vector3(8, 3f, -24), 0, 0);
             _game.WaitFor(() => Object("Platform1").Position.Y > 6.24f, 6000);
             _game.Frames(30);
-            Assert.Contains("PlatformMove", _game.Cues);
+            _game.WaitForCue("PlatformMove");
             Assert.Equal(9.25f, _game.Do(() => game.Player.Position.Y), 0);
             var spot = _game.Do(() => (Lights.Light)ScriptingManager.ScriptedItemList["Spot1"]);
             _game.WaitFor(() => spot.Range == 60, 3000);

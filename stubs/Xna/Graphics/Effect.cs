@@ -48,19 +48,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public void SetValue(Matrix value) { _value = value; }
         public void SetValue(Texture value) { _value = value; }
 
-        public bool GetValueBoolean() { return Get<bool>(); }
-        public int GetValueInt32() { return Get<int>(); }
-        public float GetValueSingle() { return Get<float>(); }
-        public Vector3 GetValueVector3() { return Get<Vector3>(); }
-        public Vector4 GetValueVector4() { return Get<Vector4>(); }
-        public Matrix GetValueMatrix() { return Get<Matrix>(); }
-        public Texture2D GetValueTexture2D() { return _value as Texture2D; }
-
-        private T Get<T>()
-        {
-            return _value is T ? (T)_value : default(T);
-        }
-
         internal EffectParameter Clone()
         {
             EffectParameter copy = new EffectParameter(_name);

@@ -126,11 +126,6 @@ namespace Microsoft.Xna.Framework.Graphics
             get { return Bitmap; }
         }
 
-        public void SetData<T>(T[] data) where T : struct
-        {
-            SetData(0, null, data, 0, data.Length, SetDataOptions.None);
-        }
-
         public void SetData<T>(int level, Rectangle? rect, T[] data, int startIndex, int elementCount, SetDataOptions options) where T : struct
         {
             SD.Rectangle area = Area(rect);
@@ -153,11 +148,6 @@ namespace Microsoft.Xna.Framework.Graphics
                 Bitmap.UnlockBits(locked);
             }
             Blank = false;
-        }
-
-        public void GetData<T>(T[] data) where T : struct
-        {
-            GetData(0, null, data, 0, data.Length);
         }
 
         public void GetData<T>(int level, Rectangle? rect, T[] data, int startIndex, int elementCount) where T : struct
