@@ -252,7 +252,9 @@ namespace GlasshouseEngine.Tests
             System.IO.File.Delete(save);
 
             PlaceAndLook(game, new Vector3(0, 2.5f, -30), 0, 0);
+            PlaceAndLook(game, new Vector3(0, 2.5f, 0), 0, 0);
             Assert.Equal(1, _game.Do(() => game.Level.CurrentCheckpoint));
+            Assert.False(System.IO.File.Exists(save), "only the next checkpoint counts");
             PlaceAndLook(game, new Vector3(0, 2.5f, -48), 0, 0);
             Assert.Equal(2, _game.Do(() => game.Level.CurrentCheckpoint));
             Assert.Contains("<CurrentLevel>Level1</CurrentLevel>", System.IO.File.ReadAllText(save));
