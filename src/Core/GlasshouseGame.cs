@@ -395,7 +395,8 @@ namespace GlasshouseEngine.Core
 
         public void LoadGame(string levelName)
         {
-            GlasshouseSaveGame.Load(levelName);
+            if (GlasshouseSaveGame.Load(levelName) == null)
+                return;
             GlasshouseLevelManifestItem item = _levelManifest.GetLevelWithName(GlasshouseSaveGame.Default.CurrentLevel);
             _currentLevel = _levelManifest.Items.IndexOf(item);
             LoadLevel(item);

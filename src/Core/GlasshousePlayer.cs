@@ -162,7 +162,7 @@ namespace GlasshouseEngine.Core
 			// Account for different framerates.
 			_fpsScale = (float)gameTime.ElapsedGameTime.TotalMilliseconds / IDEAL_TIMESTEP_MS;
 			t += (float)gameTime.ElapsedGameTime.TotalMilliseconds;
-			if (t > 10f)
+			if (t > REGENERATION_INTERVAL)
 			{
 				t = 0f;
 				RegenerateLife();
@@ -388,7 +388,7 @@ namespace GlasshouseEngine.Core
 		{
 			_actualWorldPosition = _actualWorldPosition + movementVec;
 
-			if (movementVec.X != 0 && movementVec.Z != 0)
+			if (movementVec.X != 0 || movementVec.Z != 0)
 			{
 				Weapon.GunSine += gunSineMod;
 				WeaponSpindle.GunSine += gunSineMod;

@@ -56,6 +56,7 @@ namespace GlasshouseEngine.Core
             CreateSentryGunTurret(pos);
 
             aimFront = new Vector3();
+            aimUp = Vector3.Up;
             _laserLines = new List<Line>();
 
             targettingProjectionMatrix = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(

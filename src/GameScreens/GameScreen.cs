@@ -27,6 +27,7 @@ namespace GlasshouseEngine.GameScreens
         /// </summary>
         private int _maxScreenAlpha = Byte.MaxValue;
         private ScreenState _screenState = ScreenState.Hidden;
+        private bool _isExiting;
 
         #endregion Fields
 
@@ -140,8 +141,9 @@ namespace GlasshouseEngine.GameScreens
             this.OtherScreenHasFocus = otherScreenHasFocus;
 
             // The state checks stop a new tween from starting every frame. Once the screen is
-            // playing in or active, it is left alone until it becomes covered.
-            if (!coveredByOtherScreen && this.ScreenState != ScreenState.Active && this.ScreenState != ScreenState.TransitionOn)
+            // playing in or active, it is left alone until it becomes covered; once it is exiting,
+            // it is not played in again.
+            if (!coveredByOtherScreen && !_isExiting && this.ScreenState != ScreenState.Active && this.ScreenState != ScreenState.TransitionOn)
             {
                 this.PlayIn();
             }
@@ -219,6 +221,7 @@ namespace GlasshouseEngine.GameScreens
             // from fully transparent.
             this.TransitionPosition = 0.0f;
             this.ScreenState = ScreenState.Hidden;
+            _isExiting = false;
         }
         #endregion Public Methods
 
@@ -235,6 +238,7 @@ namespace GlasshouseEngine.GameScreens
         private void PlayOut()
         {
             this.ScreenState = ScreenState.TransitionOff;
+            _isExiting = true;
             // Exiting is raised as the fade-out begins; Exited follows only when the tween
             // completes.
             Exiting(this, EventArgs.Empty);
@@ -272,6 +276,7 @@ namespace GlasshouseEngine.GameScreens
         {
             // Exited is raised before the removal call, so handlers run while the screen is still
             // held by the manager.
+            _isExiting = false;
             this.DispatchExited();
             ScreenManager.RemoveScreen(this);
         }

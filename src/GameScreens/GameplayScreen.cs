@@ -151,7 +151,7 @@ namespace GlasshouseEngine.GameScreens
         {
             BloomSettings bs = BloomSettings.GetBloomPreset(BloomSettings.BloomPreset.Blinded);
 
-            TweenBloom(e.Value * bs.BaseIntensity, bs.BloomThreshold, e.Value * bs.BloomSaturation, bs.BlurAmount, 100, OnPlayerBlindComplete);
+            TweenBloom(e.Value * bs.BloomIntensity, bs.BloomThreshold, e.Value * bs.BloomSaturation, bs.BlurAmount, 100, OnPlayerBlindComplete);
         }
 
         void OnPlayerBlindComplete(Tweener t)

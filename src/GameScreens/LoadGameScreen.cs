@@ -33,6 +33,8 @@ namespace GlasshouseEngine.GameScreens
                 var name = gameName.Split('\\');
 
                 var game = GlasshouseSaveGame.LoadInstance(gameName);
+                if (game == null)
+                    continue;
                 MenuEntry menuEntry;
 
                 if (name[name.Length - 1] == GlasshouseSaveGame.SaveGameFilename)

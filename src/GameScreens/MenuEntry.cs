@@ -157,7 +157,7 @@ namespace GlasshouseEngine.GameScreens
         /// </summary>
         public virtual int GetHeight( MenuScreen screen )
         {
-            SpriteFont font = ScreenManager.MediumFont; 
+            SpriteFont font = Font;
             return font.LineSpacing;
         }
 

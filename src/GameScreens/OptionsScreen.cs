@@ -179,7 +179,7 @@ namespace GlasshouseEngine.GameScreens
                 _aspectRatio = 1.3333334f;
             }
 
-            Dictionary<string, Vector2> availableResolutions = GameSettings.Resolutions[_aspectRatio];
+            Dictionary<string, Vector2> availableResolutions = GameSettings.Resolutions.ContainsKey(_aspectRatio) ? GameSettings.Resolutions[_aspectRatio] : GameSettings.Resolutions[1.3333334f];
             Vector2 resolution = availableResolutions[selector.SelectedItem.Message];
             GameSettings.SavedSettings.ResolutionWidth = (int)resolution.X;
             GameSettings.SavedSettings.ResolutionHeight = (int)resolution.Y;

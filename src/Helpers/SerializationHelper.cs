@@ -1,9 +1,9 @@
 /*
  * Reads and writes objects as XML through the file streams that FileHelper opens, using an
  * XmlSerializer built for the type the caller passes. Load returns null only when no stream is
- * available. An existing but empty file is reopened, read, and then written back through Save. A
- * storage device selector callback opens a storage container and creates an empty save file in it
- * if none exists.
+ * available. An existing but empty file is reopened and read; as it holds no object, the bare
+ * placeholder is passed to Save under the same name and returned. A storage device selector
+ * callback opens a storage container and creates an empty save file in it if none exists.
  */
 using System;
 using System.IO;
@@ -35,24 +35,40 @@ namespace GlasshouseEngine.Helpers
                 stream = FileHelper.LoadGameContentFile(fileName);
                 if (stream != null)
                 {
-                    object oldGameProgress = new XmlSerializer(ReturnType).Deserialize(stream);
-                    if (oldGameProgress != null)
+                    try
                     {
-                        returnObject = oldGameProgress;
+                        object oldGameProgress = new XmlSerializer(ReturnType).Deserialize(stream);
+                        if (oldGameProgress != null)
+                        {
+                            returnObject = oldGameProgress;
+                        }
                     }
-                    stream.Close();
+                    catch (InvalidOperationException)
+                    {
+                        // An empty file holds no object, so the placeholder stays.
+                    }
+                    finally
+                    {
+                        stream.Close();
+                    }
                 }
                 // Writes the result back under the same file name.
                 Save(fileName, ReturnType, returnObject);
             }
             else
             {
-                object oldGameProgress = new XmlSerializer(ReturnType).Deserialize(stream);
-                if (oldGameProgress != null)
+                try
                 {
-                    returnObject = oldGameProgress;
+                    object oldGameProgress = new XmlSerializer(ReturnType).Deserialize(stream);
+                    if (oldGameProgress != null)
+                    {
+                        returnObject = oldGameProgress;
+                    }
                 }
-                stream.Close();
+                finally
+                {
+                    stream.Close();
+                }
             }
             return returnObject;
         }

@@ -61,6 +61,21 @@ namespace GlasshouseEngine.Tests
         }
 
         [Fact]
+        public void F9WithNoOrAnEmptyQuickSaveGoesOnPlayingAndLoadLeavesTheEmptySaveOut()
+        {
+            GlasshouseGame game = _game.Play("Level2");
+            _game.Press(Keys.F9);
+            File.WriteAllText(SaveFile(""), "");
+            _game.Press(Keys.F9);
+            _game.Frames(5);
+            Assert.Equal("Level2", _game.Do(() => game.Level.LevelName));
+
+            _game.ToMainMenu();
+            _game.ClickEntry("Load");
+            Assert.Equal(new[] { "Return" }, _game.Do(() => GameFixture.Entries((MenuScreen)ScreenManager.GetScreens().Last()).Select(e => e.Message)));
+        }
+
+        [Fact]
         public void SaveWritesAFreeSlotAtOnceAndAsksBeforeOverwritingAUsedOne()
         {
             GlasshouseGame game = _game.Play();

@@ -119,11 +119,37 @@ namespace GlasshouseEngine.Tests
         }
 
         [Fact]
+        public void PickingAResolutionResizesTheWindowAlsoOnAScreenShapeTheTableLacks()
+        {
+            _game.ClickEntry("Options");
+            var options = (OptionsScreen)_game.Top;
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            var resolutions = _game.Do(() => (UI.Controls.UIComboBox)typeof(OptionsScreen).GetField("_resolutionSettings", flags).GetValue(options));
+            _game.Do(() => typeof(OptionsScreen).GetField("_aspectRatio", flags).SetValue(options, 5f / 3f));
+
+            var box = _game.Do(() => resolutions.Rect);
+            _game.Click(box.X + 3, box.Y + 3);
+            Assert.Equal("800 x 600", _game.Do(() => resolutions[2].Message));
+            var item = _game.Do(() => resolutions[2].Rect);
+            _game.Click(item.X + 3, item.Y + 3);
+            Assert.Equal(new System.Drawing.Size(800, 600), _game.Do(() => _game.Window.ClientSize));
+
+            _game.Do(() =>
+            {
+                GameSettings.SavedSettings.ResolutionWidth = 640;
+                GameSettings.SavedSettings.ResolutionHeight = 480;
+                GameSettings.Save();
+                global::GlasshouseEngine.GlasshouseEngine.ApplyResolutionChange();
+            });
+        }
+
+        [Fact]
         public void ControlsShowsThePictureUntilReturn()
         {
             _game.ClickEntry("Controls");
-            Assert.IsType<ControlsScreen>(_game.Top);
+            var controls = Assert.IsType<ControlsScreen>(_game.Top);
             _game.Press(Keys.Escape);
+            Assert.Equal(ScreenState.TransitionOff, _game.Do(() => controls.ScreenState));
             _game.WaitFor(() => ScreenManager.GetScreens().Last() is MainMenuScreen, 5000);
         }
 
