@@ -132,7 +132,7 @@ namespace GlasshouseEngine.Managers
         private static void Apply3D(Cue3D cue3D)
         {
             emitter.Position = cue3D.Emitter.Position;
-            emitter.Forward = Vector3.Normalize(cue3D.Emitter.Velocity);
+            emitter.Forward = cue3D.Emitter.Velocity == Vector3.Zero ? Vector3.Forward : Vector3.Normalize(cue3D.Emitter.Velocity);
             emitter.Up = Vector3.Up;
             emitter.Velocity = cue3D.Emitter.Velocity;
            

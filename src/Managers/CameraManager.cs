@@ -36,6 +36,7 @@ namespace GlasshouseEngine.Managers
 
         public void ResetActiveCamera()
         {
+            RemoveCamera(_camera);
             _camera = new Camera("main");
             AddCamera(_camera, _camera.Name);
             SetActiveCamera(_camera);

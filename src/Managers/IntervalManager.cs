@@ -123,8 +123,8 @@ namespace GlasshouseEngine.Managers
     
     public void Update(GameTime time)
     {
-      // Adds the Milliseconds part of this frame's elapsed game time.
-      _timeElapsed += time.ElapsedGameTime.Milliseconds;   
+      // Adds this frame's elapsed game time in whole milliseconds.
+      _timeElapsed += (int)time.ElapsedGameTime.TotalMilliseconds;   
       // Fires only once the total strictly exceeds the interval; with interval 100 and 16 ms
       // frames it fires on the seventh frame, at 112 ms.
       if (_timeElapsed > _interval)
@@ -139,8 +139,9 @@ namespace GlasshouseEngine.Managers
           return;
         }
         // Keeps the overshoot so timing does not drift: 112 % 100 leaves 12 ms toward the next
-        // firing. Even after a long frame, at most one firing happens per Update.
-        _timeElapsed = _timeElapsed % _interval;
+        // firing. Even after a long frame, at most one firing happens per Update. An interval of 0
+        // fires every frame.
+        _timeElapsed = _interval > 0 ? _timeElapsed % _interval : 0;
       }
     }
   }

@@ -112,8 +112,8 @@ namespace GlasshouseEngine.Managers
 
             FuckinDanceMode = enabled;
         
+            ClearDanceTweens();
             if (enabled) StartDancing();
-            else ClearDanceTweens();
         }
 
         private static void StartDancing()

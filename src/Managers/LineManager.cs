@@ -64,6 +64,7 @@ namespace GlasshouseEngine.Managers
 			// we've got too many lines, remove one from our list before we add 
 			if (_lineList.Count >= MAX_LINES)
 			{
+				_perFrameUpdateList.Remove(_lineList[0]);
 				_lineList.RemoveAt(0);
 			}
 

@@ -130,9 +130,11 @@ namespace GlasshouseEngine.Managers
                     {
                         throw new Exception("Couldnt find the object that some event was refering to!");
                     }
-                    return;
+                    continue;
                 }
                 System.Reflection.PropertyInfo prop = obj.GetType().GetProperty(scriptingEvent.TargetProperty);
+                var startValue = scriptingEvent.StartValue;
+                var endValue = scriptingEvent.EndValue;
 
                 //if there is a specified start value
                 if (scriptingEvent.StartValue != new Vector3(float.MaxValue, float.MaxValue, float.MaxValue))
@@ -142,8 +144,8 @@ namespace GlasshouseEngine.Managers
                         if (scriptingEvent.IsRelative)
                         {
                             var currentValue = prop.GetValue(obj, null);
-                            var newStartValue = (Vector3)currentValue + scriptingEvent.StartValue;
-                            prop.SetValue(obj, newStartValue, null);
+                            startValue = (Vector3)currentValue + scriptingEvent.StartValue;
+                            prop.SetValue(obj, startValue, null);
                         }
                         else
                         {
@@ -155,8 +157,8 @@ namespace GlasshouseEngine.Managers
                         if (scriptingEvent.IsRelative)
                         {
                             var test = prop.GetValue(obj, null);
-                            var newStartValue = (float)test + scriptingEvent.StartValue.X;
-                            prop.SetValue(obj, newStartValue, null);
+                            startValue.X = (float)test + scriptingEvent.StartValue.X;
+                            prop.SetValue(obj, startValue.X, null);
                         }
                         else
                         {
@@ -166,7 +168,7 @@ namespace GlasshouseEngine.Managers
                             }
                             catch (Exception e)
                             {
-                                throw new Exception(e.InnerException.ToString());
+                                throw new Exception((e.InnerException ?? e).ToString());
                             }
                         }
                     }
@@ -177,11 +179,11 @@ namespace GlasshouseEngine.Managers
                     Type valType = oldVal.GetType();
                     if (valType == typeof(float))
                     {
-                        scriptingEvent.StartValue = new Vector3((float)oldVal, 0f, 0f);
+                        startValue = new Vector3((float)oldVal, 0f, 0f);
                     }
                     else if (valType == typeof(Vector3))
                     {
-                        scriptingEvent.StartValue = (Vector3)oldVal;
+                        startValue = (Vector3)oldVal;
                     }
                 }
                 var toTargetProperty = new TweenPairs();
@@ -191,10 +193,9 @@ namespace GlasshouseEngine.Managers
                     if (scriptingEvent.IsRelative)
                     {
                         var currentValue = prop.GetValue(obj, null);
-                        scriptingEvent.EndValue = (Vector3)currentValue + scriptingEvent.EndValue;
-                        scriptingEvent.IsRelative = false;
+                        endValue = (Vector3)currentValue + scriptingEvent.EndValue;
                     }
-                    toTargetProperty.Add(scriptingEvent.TargetProperty, scriptingEvent.EndValue);
+                    toTargetProperty.Add(scriptingEvent.TargetProperty, endValue);
 
                 }
                 else if (prop.PropertyType == typeof(float))
@@ -202,15 +203,23 @@ namespace GlasshouseEngine.Managers
                     if (scriptingEvent.IsRelative)
                     {
                         var currentValue = prop.GetValue(obj, null);
-                        scriptingEvent.EndValue.X = (float)currentValue + scriptingEvent.EndValue.X;
-                        scriptingEvent.IsRelative = false;
+                        endValue.X = (float)currentValue + scriptingEvent.EndValue.X;
 
                     }
-                    toTargetProperty.Add(scriptingEvent.TargetProperty, scriptingEvent.EndValue.X);
+                    toTargetProperty.Add(scriptingEvent.TargetProperty, endValue.X);
                 }
                 else
                 {
                     throw new Exception("Target property must be either a float or a Vector3. Other property types are not currently supported.");
+                }
+
+                // The event keeps the values resolved against its only target, so later triggers
+                // use them; with several targets each target resolves its own on each trigger.
+                if (scriptingEvent.Targets.Count == 1)
+                {
+                    scriptingEvent.StartValue = startValue;
+                    scriptingEvent.EndValue = endValue;
+                    scriptingEvent.IsRelative = false;
                 }
 
                 var tween = new Tweener(obj, toTargetProperty, GetEasingFunctionFromString(scriptingEvent.EasingFunction), scriptingEvent.Duration, scriptingEvent.Delay);
@@ -261,24 +270,16 @@ namespace GlasshouseEngine.Managers
                                                          {
                                                              if (scriptingEvent.IsReverseLoop)
                                                              {
-                                                                 var t = scriptingEvent.StartValue;
-                                                                 scriptingEvent.StartValue = scriptingEvent.EndValue;
-                                                                 scriptingEvent.EndValue = t;
+                                                                 var t = startValue;
+                                                                 startValue = endValue;
+                                                                 endValue = t;
                                                              }
-                                                             scriptingEvent.IsRelative = false;
-                                                             int targetCount = scriptingEvent.Targets.Count;
-                                                             for (int i = targetCount - 1; i >= 0; i--)
-                                                             {
-                                                                 var newEvent = (ScriptingEvent)scriptingEvent.Clone();
-
-                                                                 if (targetCount > 1)
-                                                                 {
-                                                                     var newTargets = new List<string>();
-                                                                     newTargets.Add(scriptingEvent.Targets[i]);
-                                                                     newEvent.Targets = newTargets;
-                                                                 }
-                                                                 TriggerScriptingEvent(newEvent);
-                                                             }
+                                                             var newEvent = (ScriptingEvent)scriptingEvent.Clone();
+                                                             newEvent.IsRelative = false;
+                                                             newEvent.StartValue = startValue;
+                                                             newEvent.EndValue = endValue;
+                                                             newEvent.Targets = new List<string> { target };
+                                                             TriggerScriptingEvent(newEvent);
                                                          }
                                                      }
 

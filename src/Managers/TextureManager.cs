@@ -109,11 +109,10 @@ namespace GlasshouseEngine.Managers
             foreach (KeyValuePair<string, IGlasshouseTexture> texture in TextureManager._textures)
             {
                 GlasshouseTexture t = texture.Value as GlasshouseTexture;
-                if (!t.KeepAlive)
+                if (t != null && !t.KeepAlive)
                 {
                     toRemove.Add(texture.Key);
                     t.UnloadContent();
-                    t.BaseTexture.Dispose();
                 }
             }
             foreach (string filename in toRemove)

@@ -108,7 +108,7 @@ namespace GlasshouseEngine.Managers
             {
                 if (_delay > 0)
                 {
-                    _delay -= gameTime.ElapsedGameTime.Milliseconds;
+                    _delay -= (int)gameTime.ElapsedGameTime.TotalMilliseconds;
                     return;
                 }
                 if (!_begun && OnBegun != null)
@@ -122,7 +122,7 @@ namespace GlasshouseEngine.Managers
                     temp = Tween(item.start, item.dest);
                     item.SetProperty(temp);
                 }
-                _elapsedTime += gameTime.ElapsedGameTime.Milliseconds;
+                _elapsedTime += (int)gameTime.ElapsedGameTime.TotalMilliseconds;
             }
 		}
 
@@ -203,7 +203,7 @@ namespace GlasshouseEngine.Managers
 							_prop.SetValue(_object, v, null);
 					} 
 					catch(System.Exception e) {
-						throw new System.Exception(e.InnerException.ToString());
+						throw new System.Exception((e.InnerException ?? e).ToString());
 					}
 				}
 				else

@@ -39,6 +39,12 @@ namespace GlasshouseEngine.Tests
             int afterClear = _game.Do(() => calls);
             _game.Frames(20);
             Assert.Equal(afterClear, calls);
+
+            int everyFrame = 0;
+            id = _game.Do(() => IntervalManager.SetInterval(() => everyFrame++, 0));
+            _game.Frames(5);
+            _game.Do(() => IntervalManager.ClearInterval(id));
+            Assert.True(everyFrame >= 4, "an interval of 0 runs every frame");
         }
     }
 }

@@ -332,6 +332,50 @@ namespace GlasshouseEngine.Tests
             Assert.NotEqual(z, PositionOf("Mover1").Z);
         }
 
+        private static Events.ScriptingEvent LightEvent(string name, Vector3 end, bool loop)
+        {
+            return new Events.ScriptingEvent
+            {
+                Name = name, Targets = new System.Collections.Generic.List<string> { "Lamp1", "Spot1" },
+                PositionTargets = new System.Collections.Generic.List<string> { "player" }, TargetProperty = "VectorPosition",
+                StartValue = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), EndValue = end, Duration = 100,
+                RequiredKey = "", IsLooping = loop, IsRelative = true, IsReverseLoop = loop, AlwaysLoopOnceStarted = loop, IsEnabled = ScriptingManager.TRUE,
+                BoundingBox = new BoundingBox(new Vector3(-100, -100, -100), new Vector3(100, 100, 100)),
+                TriggerSounds = new System.Collections.Generic.List<string>(), ExitEvents = new System.Collections.Generic.List<string>(),
+                CompleteEvents = new System.Collections.Generic.List<string>()
+            };
+        }
+
+        [Fact]
+        public void AnEventWithSeveralTargetsMovesAndLoopsEachFromItsOwnPlace()
+        {
+            _game.Play();
+            var lamp = _game.Do(() => (Lights.Light)ScriptingManager.ScriptedItemList["Lamp1"]);
+            var spot = _game.Do(() => (Lights.Light)ScriptingManager.ScriptedItemList["Spot1"]);
+            Vector3 lampAt = _game.Do(() => lamp.VectorPosition), spotAt = _game.Do(() => spot.VectorPosition);
+
+            _game.Do(() => ScriptingManager.AddScriptingEvent(LightEvent("Raise", new Vector3(0, 2, 0), false)));
+            _game.WaitFor(() => lamp.VectorPosition == lampAt + new Vector3(0, 2, 0) && spot.VectorPosition == spotAt + new Vector3(0, 2, 0), 3000);
+
+            _game.Do(() => ScriptingManager.AddScriptingEvent(LightEvent("Bob", new Vector3(0, 1, 0), true)));
+            int lampTurns = 0, spotTurns = 0;
+            Vector3 lampLast = lampAt + new Vector3(0, 2, 0), spotLast = spotAt + new Vector3(0, 2, 0);
+            for (int frame = 0; frame < 60; frame++)
+            {
+                _game.Frames(1);
+                Vector3 l = _game.Do(() => lamp.VectorPosition), s = _game.Do(() => spot.VectorPosition);
+                Assert.Equal(lampAt.X, l.X);
+                Assert.Equal(spotAt.X, s.X);
+                Assert.InRange(l.Y, lampAt.Y + 1.99f, lampAt.Y + 3.01f);
+                Assert.InRange(s.Y, spotAt.Y + 1.99f, spotAt.Y + 3.01f);
+                if ((l.Y > lampAt.Y + 2.9f) != (lampLast.Y > lampAt.Y + 2.9f)) lampTurns++;
+                if ((s.Y > spotAt.Y + 2.9f) != (spotLast.Y > spotAt.Y + 2.9f)) spotTurns++;
+                lampLast = l;
+                spotLast = s;
+            }
+            Assert.True(lampTurns >= 2 && spotTurns >= 2, "each light goes up and comes back down");
+        }
+
         [Fact]
         public void TheLevelEndLoadsTheNextLevelAndTheLastRollsTheCreditsThenTheMenu()
         {
