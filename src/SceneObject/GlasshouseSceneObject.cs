@@ -498,7 +498,7 @@ namespace GlasshouseEngine.SceneObject
 
             // Update Audio Emitter Variable
             _glasshouseAudioEmitter.Velocity = Body.Velocity;
-            _glasshouseAudioEmitter.Forward = Vector3.Normalize(Body.Velocity);
+            _glasshouseAudioEmitter.Forward = Body.Velocity == Vector3.Zero ? Vector3.Forward : Vector3.Normalize(Body.Velocity);
             _glasshouseAudioEmitter.Position = Body.Position;
             _glasshouseAudioEmitter.Up = Vector3.Up;
    

@@ -68,7 +68,7 @@ namespace GlasshouseEngine.SceneObject
                 }
 
                 // Check to see if this SceneObject should no longer be influenced
-                dist = (sceneObject.Position - Position).LengthSquared();
+                dist = (sceneObject.Position - Position).Length();
                 if (sceneObject.AttachedToReciever && dist > this.Radius * 2.0f)
                 {
                     sceneObject.AttachedToReciever = false;

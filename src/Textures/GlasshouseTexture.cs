@@ -1,7 +1,7 @@
 /*
  * Holds a texture file name and the texture loaded from it. LoadContent loads through the engine's
- * shared content manager and sets ReadyToRender, and UnloadContent disposes the texture and clears
- * the flag, so the two must be called in that order.
+ * shared content manager and sets ReadyToRender, and UnloadContent lets go of the texture, which
+ * the shared content manager still owns and hands out to other loads of the file, and clears the flag.
  */
 using GlasshouseEngine.Interfaces;
 using Microsoft.Xna.Framework.Graphics;
@@ -54,7 +54,7 @@ namespace GlasshouseEngine.Textures {
 		}
 
 		public void UnloadContent() {
-			_baseTexture.Dispose();
+			_baseTexture = null;
 			_readyToRender = false;
 		}
 	}

@@ -60,7 +60,7 @@ namespace GlasshouseEngine.UI
             _elements.Add(ui);
         }
 
-        public void RemoveUIElement(UIButton ui)
+        public void RemoveUIElement(AbstractUI ui)
         {
             _elements.Remove(ui);
         }

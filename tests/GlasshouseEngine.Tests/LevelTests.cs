@@ -291,6 +291,12 @@ namespace GlasshouseEngine.Tests
             _game.Do(() => cube.Position = new Vector3(-8, 1, -8.7f));
             _game.WaitFor(() => cube.AttachedToReciever, 5000);
             Assert.Equal(-10.6f, _game.Do(() => cube.Position.Z), 1);
+
+            var force = _game.Do(() => ((System.Collections.Generic.List<LocalizedForce>)typeof(SceneGraphManager)
+                .GetField("_forces", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null))[0]);
+            _game.Do(() => cube.Position = force.Position + new Vector3(0, 0, 2.4f));
+            _game.Frames(2);
+            Assert.True(_game.Do(() => cube.AttachedToReciever), "a cube within twice the radius stays attached");
         }
 
         [Fact]

@@ -103,6 +103,11 @@ namespace GlasshouseEngine.Tests
             Assert.True(_game.Do(() => GameSettings.SavedSettings.Bloom));
 
             var bloom = _game.Do(() => ((UI.Controls.UICheckBox)typeof(OptionsScreen).GetField("_bloomCheckbox", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(options)).Rect);
+            _game.MoveMouse(bloom.X + 2, bloom.Y + 2, ButtonState.Pressed);
+            _game.MoveMouse(bloom.X + 200, bloom.Y + 2, ButtonState.Pressed);
+            _game.MoveMouse(bloom.X + 200, bloom.Y + 2, ButtonState.Released);
+            _game.MoveMouse(bloom.X + 2, bloom.Y + 2, ButtonState.Released);
+            Assert.True(_game.Do(() => GameSettings.SavedSettings.Bloom), "a press dragged off the box is no click");
             _game.Click(bloom.X + 2, bloom.Y + 2);
             _game.Press(Keys.Escape);
             Assert.Contains("<Bloom>false</Bloom>", File.ReadAllText(file));

@@ -106,6 +106,7 @@ namespace GlasshouseEngine.UI.Controls
                 }
 
                 this.Highlighted = false;
+                this.Pressed = false;
             }
         }
 
@@ -161,7 +162,7 @@ namespace GlasshouseEngine.UI.Controls
             }
         }
 
-        protected bool IsMouseOver(Vector2 pos)
+        protected virtual bool IsMouseOver(Vector2 pos)
         {
             if (Rect.Contains((int)pos.X, (int)pos.Y))
             {

@@ -93,6 +93,8 @@ namespace GlasshouseEngine.UI.Controls
         protected bool PerPixelCollisionCheck(Texture2D texture, Vector2 mousePosition)
         {
             Vector2 localPosition = mousePosition - Position;
+            if (localPosition.X < 0 || localPosition.Y < 0 || localPosition.X >= texture.Width || localPosition.Y >= texture.Height)
+                return false;
             uint[] pixel = new uint[1];
             texture.GetData(0, new Rectangle((int)localPosition.X, (int)localPosition.Y, 1, 1), pixel, 0, 1);
 

@@ -43,7 +43,7 @@ namespace GlasshouseEngine.UI.Controls
         }
         #endregion
 
-        protected bool IsMouseOver(Vector2 pos)
+        protected override bool IsMouseOver(Vector2 pos)
         {
             if (this.UsePerPixelCollisions)
             {

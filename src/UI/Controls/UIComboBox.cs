@@ -208,7 +208,7 @@ namespace GlasshouseEngine.UI.Controls
 
                 if (!_items.Contains(_selectedItem))
                 {
-                    _items.Add(new UIListItem(this.Position + this.Padding, _selectedItem.Font, _selectedItem.Message, _selectedItem.Color, _selectedItem.HighlightColor, _selectedItem.BackgroundHighlightColor, _selectedItem.BackgroundColor));
+                    Add(_selectedItem);
                 }
 
                 SelectedIndex = _items.IndexOf(_selectedItem);
@@ -230,6 +230,10 @@ namespace GlasshouseEngine.UI.Controls
                     UIListItem selected = _items[_selectedIndex];
                     _selectedItem = new UIListItem(this.Position + this.Padding, selected.Font, selected.Message, selected.Color, selected.HighlightColor, selected.BackgroundHighlightColor, selected.BackgroundColor);
                 }
+                else
+                {
+                    _selectedIndex = -1;
+                }
             }
         }
 
@@ -240,7 +244,7 @@ namespace GlasshouseEngine.UI.Controls
 
         public void Add(UIListItem item)
         {
-            item.Enabled = true;
+            item.Enabled = _expanded;
             this.Insert(_items.Count, item);
         }
 
@@ -250,8 +254,13 @@ namespace GlasshouseEngine.UI.Controls
             item.OnMouseUp += new EventHandler<EventArgs>(HandleItemSelected);
             item.BackgroundRect = new Rectangle(0, 0, this.Rect.Width, item.BackgroundRect.Height);
             item.BackgroundHighlightColor = this._itemBackgroundHighlightColor;
+            item.BackgroundColor = this._itemBackgroundColor;
             item.HighlightColor = this._highlightColor;
             item.Color = this.Color;
+            if (_font != null)
+            {
+                item.Font = _font;
+            }
         }
 
         public bool Remove(UIListItem item)

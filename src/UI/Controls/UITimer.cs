@@ -78,6 +78,7 @@ namespace GlasshouseEngine.UI.Controls
             } 
             else 
             {
+                IntervalManager.ClearInterval(_interval);
                 IntervalManager.IntervalManagerDelegate updateSecondDelegate = UpdateSecond;
                 _interval = IntervalManager.SetInterval(updateSecondDelegate, 1000);
             }
@@ -97,6 +98,7 @@ namespace GlasshouseEngine.UI.Controls
 
             if (_isCountingDown && _countDown == TimeSpan.Zero)
             {
+                Stop();
                 if (CountdownComplete != null)
                 {
                     CountdownComplete(this, EventArgs.Empty);
