@@ -242,7 +242,7 @@ namespace GlasshouseEngine.Core
                         IntervalManager.SetTimeout(TurnOffVibrate, 150);
                     }
 
-					AudioManager.Play3DCue("Step2", PlayerSceneObject.SceneObjectGlasshouseAudioEmitter, 100);
+					AudioManager.Play3DCue("Step2", PlayerSceneObject.SceneObjectGlasshouseAudioEmitter, AudioManager.DEFAULT_VOLUME_LEVEL);
 				}
 
 				//Can jump
@@ -279,7 +279,7 @@ namespace GlasshouseEngine.Core
 				// Do jump
 				CanJump = false;
 				yVeloc = 6f * _fpsScale;
-				AudioManager.Play3DCue("Jump2", PlayerSceneObject.SceneObjectGlasshouseAudioEmitter, 100);
+				AudioManager.Play3DCue("Jump2", PlayerSceneObject.SceneObjectGlasshouseAudioEmitter, AudioManager.DEFAULT_VOLUME_LEVEL);
 			}
 
 			_movementVector.Y = yVeloc;
@@ -617,7 +617,7 @@ namespace GlasshouseEngine.Core
 		public void KillPlayer()
 		{
 			IsAlive = false;
-			AudioManager.Play3DCue("Death", PlayerSceneObject.SceneObjectGlasshouseAudioEmitter, 100);
+			AudioManager.Play3DCue("Death", PlayerSceneObject.SceneObjectGlasshouseAudioEmitter, AudioManager.DEFAULT_VOLUME_LEVEL);
 
 			if (PlayerDied != null)
 			{
@@ -641,7 +641,7 @@ namespace GlasshouseEngine.Core
 				if (CanJump && _isFootstepReady)
 				{
 					_isFootstepReady = false;
-					var Step = AudioManager.Play3DCue("Step" + (_footstepRandom.Next(3) + 1), PlayerSceneObject.SceneObjectGlasshouseAudioEmitter, 100);
+					var Step = AudioManager.Play3DCue("Step" + (_footstepRandom.Next(3) + 1), PlayerSceneObject.SceneObjectGlasshouseAudioEmitter, AudioManager.DEFAULT_VOLUME_LEVEL);
 					Step.SoundComplete += onSoundComplete;
 				}
 			}
@@ -690,7 +690,7 @@ namespace GlasshouseEngine.Core
 					isPowerDownPlaying = true;
 					isPowerUpPlaying = false;
 					AudioManager.Play3DCue("EMA_PowerDown",
-						PlayerSceneObject.SceneObjectGlasshouseAudioEmitter, 100);
+						PlayerSceneObject.SceneObjectGlasshouseAudioEmitter, AudioManager.DEFAULT_VOLUME_LEVEL);
 				}
 			}
 			_spindleRotVel = MathHelper.Clamp(_spindleRotVel, -MAX_SPINDLE_VEL, MAX_SPINDLE_VEL);
@@ -712,14 +712,14 @@ namespace GlasshouseEngine.Core
 				isPowerUpPlaying = true;
 				isPowerDownPlaying = false;
 				EMA_PowerUp = AudioManager.Play3DCue("EMA_PowerUp",
-					PlayerSceneObject.SceneObjectGlasshouseAudioEmitter, 100);
+					PlayerSceneObject.SceneObjectGlasshouseAudioEmitter, AudioManager.DEFAULT_VOLUME_LEVEL);
 				EMA_PowerUp.SoundComplete += delegate(object sender, EventArgs e)
 				{
 					// Loop EMA hum if EMA is in powerup mode.
 					if (!isPowerDownPlaying)
 					{
 						EMA_Loop = AudioManager.Play3DCue("EMA_Loop",
-							PlayerSceneObject.SceneObjectGlasshouseAudioEmitter, 100);
+							PlayerSceneObject.SceneObjectGlasshouseAudioEmitter, AudioManager.DEFAULT_VOLUME_LEVEL);
 					}
 				};
 			}

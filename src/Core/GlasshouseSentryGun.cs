@@ -160,7 +160,7 @@ namespace GlasshouseEngine.Core
                 wantedDirection = -Vector3.Normalize(sentryGunTurret.Position - target);
                 if (!_lockedOn)
                 {
-                    AudioManager.Play3DCue("SentryGunLockedOn", SentryGunBase.SceneObjectGlasshouseAudioEmitter, 100f);
+                    AudioManager.Play3DCue("SentryGunLockedOn", SentryGunBase.SceneObjectGlasshouseAudioEmitter, AudioManager.DEFAULT_VOLUME_LEVEL);
                 }
                 _lockedOn = true;
             }
@@ -235,7 +235,7 @@ namespace GlasshouseEngine.Core
                 if (_soundReady)
                 {
                     _soundReady = false;
-                    sentryGunFireCue = AudioManager.Play3DCue("SentryGunFire", SentryGunBase.SceneObjectGlasshouseAudioEmitter, 100);
+                    sentryGunFireCue = AudioManager.Play3DCue("SentryGunFire", SentryGunBase.SceneObjectGlasshouseAudioEmitter, AudioManager.DEFAULT_VOLUME_LEVEL);
                     sentryGunFireCue.SoundComplete = SoundReady;
                 }
                 roundsFired++;

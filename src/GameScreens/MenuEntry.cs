@@ -120,13 +120,13 @@ namespace GlasshouseEngine.GameScreens
 
         protected override void TriggerMouseOver()
         {
-            AudioManager.Play3DCue( "Button_Push", AudioManager.DefaultAudioEmitter, 100f );
+            AudioManager.Play3DCue( "Button_Push", AudioManager.DefaultAudioEmitter, AudioManager.DEFAULT_VOLUME_LEVEL );
             base.TriggerMouseOver();
         }
 
         protected override void TriggerMouseUp()
         {
-            AudioManager.Play3DCue( "Button_Push", AudioManager.DefaultAudioEmitter, 100f );
+            AudioManager.Play3DCue( "Button_Push", AudioManager.DefaultAudioEmitter, AudioManager.DEFAULT_VOLUME_LEVEL );
             OnSelectEntry();
             base.TriggerMouseUp();
         }

@@ -22,9 +22,9 @@ namespace GlasshouseEngine.Managers
     
     public static int IntervalID { get { return _intervalId; } }
     
-    public static int SetTimeout(Action action, int i)
+    public static int SetTimeout(Action action, int interval)
     {
-      return SetTimeout((Delegate)action, i);
+      return SetTimeout((Delegate)action, interval);
     }
     
     public static int SetTimeout(Delegate del, int interval)
@@ -43,9 +43,9 @@ namespace GlasshouseEngine.Managers
      return _intervalId;
     }
     
-    public static int SetInterval(Action action, int i)
+    public static int SetInterval(Action action, int interval)
     {
-      return SetInterval((Delegate)action, i);
+      return SetInterval((Delegate)action, interval);
     }
     
     public static int SetInterval(Delegate del, int interval)
@@ -76,17 +76,15 @@ namespace GlasshouseEngine.Managers
       List<IntervalCall> CallsToExecute = new List<IntervalCall>();
       
       //Probably best to not call delegates here due to the locking on the Dictionary.
-      IntervalCall call;
       foreach (KeyValuePair<int, IntervalCall> pair in _intervals)
       {
-        call = pair.Value;
-        CallsToExecute.Add(call);
+        CallsToExecute.Add(pair.Value);
       }    
       
-      foreach (IntervalCall call2 in CallsToExecute)
+      foreach (IntervalCall call in CallsToExecute)
       {
         //Call the delegate here!
-        call2.Update(gameTime);
+        call.Update(gameTime);
       }
       base.Update(gameTime);
     }

@@ -46,7 +46,7 @@ namespace GlasshouseEngine.Managers
 
         public static void lines(bool state)
         {
-            ((GameComponent)GlasshouseEngine.LineManager).Enabled = state;
+            GlasshouseEngine.LineManager.Enabled = state;
         }
 
         public void level(string levelName)

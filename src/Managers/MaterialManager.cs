@@ -238,28 +238,28 @@ namespace GlasshouseEngine.Managers
         /// <param name="materialName">The unique name of the material.</param>
         public static void AddMaterial( Material newMaterial, string materialName )
         {
-            if ( materialName != null && !TextureExists( materialName ) )
+            if ( materialName != null && !MaterialExists( materialName ) )
                 _materials.Add( materialName, newMaterial );
         }
 
         /// <summary>
         /// Removes a material from the material manager.
         /// </summary>
-        /// <param name="textureName">Essentially the key name of the
+        /// <param name="materialName">Essentially the key name of the
         /// dictionary. Needed to remove the material.</param>
-        public static void RemoveMaterial( string textureName )
+        public static void RemoveMaterial( string materialName )
         {
-            _materials.Remove( textureName );
+            _materials.Remove( materialName );
         }
 
         /// <summary>
         /// Determines whether a material already exists in the material manager.
         /// </summary>
-        /// <param name="textureName">The name of the material to check.</param>
+        /// <param name="materialName">The name of the material to check.</param>
         /// <returns>True if a material with that name exists.</returns>
-        public static bool TextureExists( string textureName )
+        public static bool MaterialExists( string materialName )
         {
-            return _materials.ContainsKey( textureName );
+            return _materials.ContainsKey( materialName );
         }
 
         /// <summary>

@@ -114,8 +114,8 @@ namespace GlasshouseEngine.Managers
 
            
 
-            bool touchable = !Game.IsActive;
-            bool otherScreenHasFocus = false;
+            bool otherScreenHasFocus = !Game.IsActive;
+            bool coveredByOtherScreen = false;
 
             // Handle input on all screens
             while ( _screensToUpdate.Count > 0 )
@@ -125,24 +125,24 @@ namespace GlasshouseEngine.Managers
                 _screensToUpdate.RemoveAt( _screensToUpdate.Count - 1 );
 
                 // Update the current screen
-                currentScreen.Update( gameTime, touchable, otherScreenHasFocus );
+                currentScreen.Update( gameTime, otherScreenHasFocus, coveredByOtherScreen );
 
                 // If the current screen is either running or transitioning, update it
                 if ( currentScreen.ScreenState == ScreenState.TransitionOn || currentScreen.ScreenState == ScreenState.Active )
                 {
-                    if ( !currentScreen.IgnoreInput && !touchable )
+                    if ( !currentScreen.IgnoreInput && !otherScreenHasFocus )
                     {
                         // Handle input
                         currentScreen.HandleInput( GlasshouseEngine.Input );
 
-                        // Input was successfully handled, lock touch out
-                        touchable = true;
+                        // Input was successfully handled, lock input out
+                        otherScreenHasFocus = true;
                     }
 
                     // If the current screen is non-popup, lock out the next screens as they cannot
                     // receieve any input
                     if ( !currentScreen.IsPopup )
-                        otherScreenHasFocus = true;
+                        coveredByOtherScreen = true;
                 }
             }
         }

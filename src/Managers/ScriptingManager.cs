@@ -85,8 +85,8 @@ namespace GlasshouseEngine.Managers
                     var requiredObject = GetObjectFromGraph(requiredPath);
                     try
                     {
-                        var glassHouseExtendedModel = (GlasshouseSceneObject)requiredObject;
-                        position = glassHouseExtendedModel.Position;
+                        var sceneObject = (GlasshouseSceneObject)requiredObject;
+                        position = sceneObject.Position;
                     }
                     catch (Exception)
                     {
@@ -156,8 +156,8 @@ namespace GlasshouseEngine.Managers
                     {
                         if (scriptingEvent.IsRelative)
                         {
-                            var test = prop.GetValue(obj, null);
-                            startValue.X = (float)test + scriptingEvent.StartValue.X;
+                            var currentValue = prop.GetValue(obj, null);
+                            startValue.X = (float)currentValue + scriptingEvent.StartValue.X;
                             prop.SetValue(obj, startValue.X, null);
                         }
                         else
@@ -331,7 +331,7 @@ namespace GlasshouseEngine.Managers
         {
             foreach (var sound in scriptingEvent.TriggerSounds)
             {
-                AudioManager.Play3DCue(sound, obj.SceneObjectGlasshouseAudioEmitter, 100f);
+                AudioManager.Play3DCue(sound, obj.SceneObjectGlasshouseAudioEmitter, AudioManager.DEFAULT_VOLUME_LEVEL);
             }
         }
         public override void Update(GameTime gameTime)

@@ -116,11 +116,9 @@ namespace GlasshouseEngine.Managers
                     OnBegun(this);
                 }
                 _begun = true;
-                float temp;
                 foreach (var item in _tweenDataList)
                 {
-                    temp = Tween(item.start, item.dest);
-                    item.SetProperty(temp);
+                    item.SetProperty(Tween(item.start, item.dest));
                 }
                 _elapsedTime += (int)gameTime.ElapsedGameTime.TotalMilliseconds;
             }
@@ -138,11 +136,10 @@ namespace GlasshouseEngine.Managers
 
 		public float Tween(float start, float dest)
 		{
-            float timePassed = (float)_elapsedTime;
-            float val = (float)start;
-            float end = dest - start;
-            float duration = (float)_duration;
-            return _easingFunction(timePassed, val, duration, end);
+            float timePassed = _elapsedTime;
+            float change = dest - start;
+            float duration = _duration;
+            return _easingFunction(timePassed, start, duration, change);
 		}
 
 		public bool Finished() 
