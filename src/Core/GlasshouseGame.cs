@@ -18,7 +18,7 @@ namespace GlasshouseEngine.Core
 {
     public class GlasshouseGame
     {
-        #region whatever
+        #region "State and events"
 
         private bool _isActive;        
         private bool _creditsReached = false;
@@ -280,7 +280,7 @@ namespace GlasshouseEngine.Core
 
                 }
 
-                if (Player.IsAlive && _level.IsInLevelEndGeomery(Player.Position) && Enabled == true)
+                if (Player.IsAlive && _level.IsInLevelEndGeometry(Player.Position) && Enabled == true)
                 {
                     //Level is complete
                     Enabled = false;
@@ -393,9 +393,9 @@ namespace GlasshouseEngine.Core
             LoadGame("");
         }
 
-        public void LoadGame(string levelName)
+        public void LoadGame(string fileName)
         {
-            if (GlasshouseSaveGame.Load(levelName) == null)
+            if (GlasshouseSaveGame.Load(fileName) == null)
                 return;
             GlasshouseLevelManifestItem item = _levelManifest.GetLevelWithName(GlasshouseSaveGame.Default.CurrentLevel);
             _currentLevel = _levelManifest.Items.IndexOf(item);

@@ -248,7 +248,7 @@ namespace GlasshouseEngine.Core
                 scriptingEvent.RequiredLocationMax);
             scriptingEvent.IsLooping = item.IsLooping;
             scriptingEvent.IsRelative = item.IsRelative;
-            scriptingEvent.IsEnabled = item.IsEnabled ? 1 : 0;
+            scriptingEvent.IsEnabled = item.IsEnabled ? ScriptingManager.TRUE : ScriptingManager.FALSE;
             scriptingEvent.IsReverseLoop = item.IsReverseLoop;
             scriptingEvent.IsNeverDisabled = item.IsNeverDisabled;
             scriptingEvent.AlwaysLoopOnceStarted = item.AlwaysLoopOnceStarted;
@@ -304,8 +304,8 @@ namespace GlasshouseEngine.Core
                 m.NormalTexture =
                     TextureManager.GetTexture(Directories.GetTexturePath(material.NormalMap)) as GlasshouseTexture;
 
-            m.SpecularPower = (float)material.SpecularPower;
-            m.SpecularIntensity = (float)material.SpecularIntensity;
+            m.SpecularPower = material.SpecularPower;
+            m.SpecularIntensity = material.SpecularIntensity;
             m.TextureUReps = material.TextureRepsU;
             m.TextureVReps = material.TextureRepsV;
             m.Color = new Color(material.Color);
@@ -440,8 +440,7 @@ namespace GlasshouseEngine.Core
             else
             {
                 Box b = BoundingBoxHelper.CreateNonAABB(new BoundingBox(node.Min, node.Max), node.Rotation);
-                var graphics = new CollisionGeometry(b);
-                _collisionGeometryNodes.Add(graphics);
+                _collisionGeometryNodes.Add(new CollisionGeometry(b));
                 GlasshouseEngine.LineManager.AddBox(BoundingBoxHelper.JigLibBoxToXNACorners(b), Color.Yellow, null);
             }
         }   
@@ -504,7 +503,7 @@ namespace GlasshouseEngine.Core
             return null;
         }
 
-        public bool IsInLevelEndGeomery(Vector3 position)
+        public bool IsInLevelEndGeometry(Vector3 position)
         {
             return _endBox.Contains(position) == ContainmentType.Contains;
         }

@@ -59,7 +59,7 @@ namespace GlasshouseEngine.Core
 		private int BULLET_DEATH_THRESH = 10;
 		private float yVeloc;
 		private Vector3 _actualWorldPosition;
-		private float t;
+		private float _regenerationTimer;
 
 		#region Properties
 		public Vector3 Position
@@ -161,10 +161,10 @@ namespace GlasshouseEngine.Core
 		{
 			// Account for different framerates.
 			_fpsScale = (float)gameTime.ElapsedGameTime.TotalMilliseconds / IDEAL_TIMESTEP_MS;
-			t += (float)gameTime.ElapsedGameTime.TotalMilliseconds;
-			if (t > REGENERATION_INTERVAL)
+			_regenerationTimer += (float)gameTime.ElapsedGameTime.TotalMilliseconds;
+			if (_regenerationTimer > REGENERATION_INTERVAL)
 			{
-				t = 0f;
+				_regenerationTimer = 0f;
 				RegenerateLife();
 			}
 			SceneGraphManager.NormalizedLife = (float)playerLife / 100f;
@@ -224,10 +224,10 @@ namespace GlasshouseEngine.Core
 			}
 
 			//Check if near enough to the ground to be able to jump, and if the position will be changed
-			float heightOfNearest = DistanceToGround(_actualWorldPosition, AllColBox);
+			float distanceToGround = DistanceToGround(_actualWorldPosition, AllColBox);
 			float heightToSnap = GetHeightOfNearest(_actualWorldPosition, AllColBox) + JUMP_READY_DIST;
 
-			if (heightOfNearest <= JUMP_READY_DIST)
+			if (distanceToGround <= JUMP_READY_DIST)
 			{
 				if (_inAir)
 					OnPlayerCollision();
@@ -268,7 +268,7 @@ namespace GlasshouseEngine.Core
 			float futureHeight = GetHeightOfNearest(_actualWorldPosition + (_movementVector / 200f * _fpsScale), AllColBox) + JUMP_READY_DIST;
 
 			float currentHeightDiff = futureHeight - (heightToSnap + _actualWorldPosition.Y - JUMP_READY_DIST);
-			float heightDiffToSnapOff = JUMP_READY_DIST + (heightOfNearest - heightToSnap);
+			float heightDiffToSnapOff = JUMP_READY_DIST + (distanceToGround - heightToSnap);
 
 			// If future position has us lose our footing
 			if (currentHeightDiff > heightDiffToSnapOff)

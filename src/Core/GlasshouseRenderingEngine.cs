@@ -101,8 +101,8 @@ namespace GlasshouseEngine.Core
 
             CreateRenderTargets();
 
-            spotLightPlane = (Model)Game.Content.Load<Model>(Directories.GetModelPath("Generic/SpotLightPlane"));
-            spotLightCone = (Model)Game.Content.Load<Model>(Directories.GetModelPath("Generic/SpotLightCone"));
+            spotLightPlane = Game.Content.Load<Model>(Directories.GetModelPath("Generic/SpotLightPlane"));
+            spotLightCone = Game.Content.Load<Model>(Directories.GetModelPath("Generic/SpotLightCone"));
 
             volumeLightEffect = Game.Content.Load<Effect>(Directories.GetShaderPath("VolumeLight"));
 
@@ -112,8 +112,8 @@ namespace GlasshouseEngine.Core
             LightColorParam = volumeLightEffect.Parameters["LightColor"];
             DiffuseTextureParam = volumeLightEffect.Parameters["diffuseTexture"];
 
-            spotlightGlowTexture = (Texture2D)Game.Content.Load<Texture2D>(Directories.GetTexturePath("Generic/LightGlow"));
-            spotlightConeTexture = (Texture2D)Game.Content.Load<Texture2D>(Directories.GetTexturePath("Generic/LightCone"));
+            spotlightGlowTexture = Game.Content.Load<Texture2D>(Directories.GetTexturePath("Generic/LightGlow"));
+            spotlightConeTexture = Game.Content.Load<Texture2D>(Directories.GetTexturePath("Generic/LightCone"));
 
             RemapModel(spotLightPlane, volumeLightEffect);
             RemapModel(spotLightCone, volumeLightEffect);
@@ -290,7 +290,7 @@ namespace GlasshouseEngine.Core
                 {
                     foreach (ModelMesh _mesh in spotLightPlane.Meshes)
                     {
-                        foreach (Effect currnteffect in _mesh.Effects)
+                        foreach (Effect currentEffect in _mesh.Effects)
                         {
                             this.LightColorParam.SetValue(l.VectorColor);
                             this.ViewParam.SetValue(CameraManager.ActiveCamera.ViewMatrix);
@@ -309,7 +309,7 @@ namespace GlasshouseEngine.Core
 
                     foreach (ModelMesh _mesh in spotLightCone.Meshes)
                     {
-                        foreach (Effect currnteffect in _mesh.Effects)
+                        foreach (Effect currentEffect in _mesh.Effects)
                         {
                             this.LightColorParam.SetValue(l.VectorColor);
                             this.DiffuseTextureParam.SetValue(this.spotlightConeTexture);

@@ -29,14 +29,14 @@ namespace GlasshouseEngine.Core
     private const float STANDING_SINE_MODIFIER = 0.005f;
 
     // members
-    private Vector3 _weaponPosition = new Vector3(0.5f, -0.5f, 0.6f);
+    private Vector3 _weaponPosition = new Vector3(0.5f, DEFAULT_GUN_Y_OFFSET, 0.6f);
     private float _gunSine;
     private float _spindleRotationPosition;
     private readonly Random rShake = new Random();
     /// <summary>
     /// Static, so one attraction flag is shared by every weapon instance.
     /// </summary>
-    private static bool _isAttacting;
+    private static bool _isAttracting;
     private float _attractSpeed = -1.0f;
     private float _repelSpeed = 5.0f;
     private float _isVisible = 1;
@@ -71,10 +71,10 @@ namespace GlasshouseEngine.Core
 
     public static bool IsAttracting
     {
-      get { return _isAttacting; }
+      get { return _isAttracting; }
       set
       {
-        _isAttacting = value;
+        _isAttracting = value;
       }
     }
 
