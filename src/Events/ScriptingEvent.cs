@@ -69,7 +69,7 @@ namespace GlasshouseEngine.Events
         /// </summary>
         public bool IsRelative;
         /// <summary>
-        /// Should the event only trigger once?
+        /// Does each loop run back from the end value to the start value?
         /// </summary>
         public bool IsReverseLoop;
         /// <summary>

@@ -173,7 +173,7 @@ namespace GlasshouseEngine.GameComponents
             {
                 string label = ( 25 * i ).ToString(); 
                 float labelOffset = _pixelFont.MeasureString(label).Y;
-                Vector2 labelPosition = new Vector2(0.0f, (float)HEIGHT - 12 * i - labelOffset / 2.0f);
+                Vector2 labelPosition = new Vector2(0.0f, HEIGHT - 12 * i - labelOffset / 2.0f);
                 batch.DrawString(_pixelFont, label, labelPosition, Color.White );
             }
 
@@ -232,7 +232,7 @@ namespace GlasshouseEngine.GameComponents
                 if( frames > MAX_FPS)
                     frames = MAX_FPS;
 
-                double pct = (MAX_FPS - frames) / (double)MAX_FPS;
+                double pct = (MAX_FPS - frames) / MAX_FPS;
                 int height = (int)((HEIGHT - 1) * pct);
 
                 data[height * WIDTH + i] = col;

@@ -20,7 +20,7 @@ namespace GlasshouseEngine.GameScreens
     {
         #region Fields
 
-        private const BloomSettings.BloomPreset _defaultSettings = BloomSettings.BloomPreset.Default;
+        private const BloomSettings.BloomPreset _defaultPreset = BloomSettings.BloomPreset.Default;
         private const BloomSettings.BloomPreset _menuPreset = BloomSettings.BloomPreset.Blurry;
         private const BloomSettings.BloomPreset _deathPreset = BloomSettings.BloomPreset.Death;
         private const BloomSettings.BloomPreset _blindPreset = BloomSettings.BloomPreset.Blinded;
@@ -62,7 +62,7 @@ namespace GlasshouseEngine.GameScreens
             _levelToLoad = null;
         }
 
-        public GameplayScreen(string saveGamePath)
+        public GameplayScreen(string levelToLoad)
         {
             TransitionOnTime = TimeSpan.FromSeconds(1.5);
 
@@ -70,7 +70,7 @@ namespace GlasshouseEngine.GameScreens
 
             GlasshouseEngine.ShowMouse(false);
 
-            _levelToLoad = saveGamePath;
+            _levelToLoad = levelToLoad;
 
         }
 
@@ -81,7 +81,7 @@ namespace GlasshouseEngine.GameScreens
         {
             _effect = new BloomEffect();
 
-            _effect.Settings = BloomSettings.GetBloomPreset(_defaultSettings);
+            _effect.Settings = BloomSettings.GetBloomPreset(_defaultPreset);
 
             Vector2 pos;
             Texture2D tex;
@@ -132,7 +132,7 @@ namespace GlasshouseEngine.GameScreens
         {
             if (GameSettings.SavedSettings.Bloom)
             {
-                TweenBloom(BloomSettings.BloomPreset.Death, 2000, OnDeathOutroComplete);
+                TweenBloom(_deathPreset, 2000, OnDeathOutroComplete);
             }
             else
             {
@@ -149,7 +149,7 @@ namespace GlasshouseEngine.GameScreens
 
         void OnPlayerBlinded(object sender, SingleFloatEventArgs e)
         {
-            BloomSettings bs = BloomSettings.GetBloomPreset(BloomSettings.BloomPreset.Blinded);
+            BloomSettings bs = BloomSettings.GetBloomPreset(_blindPreset);
 
             TweenBloom(e.Value * bs.BloomIntensity, bs.BloomThreshold, e.Value * bs.BloomSaturation, bs.BlurAmount, 100, OnPlayerBlindComplete);
         }
@@ -195,7 +195,7 @@ namespace GlasshouseEngine.GameScreens
 
         void ResetBloom(int duration)
         {
-            TweenBloom(_defaultSettings, duration, null);
+            TweenBloom(_defaultPreset, duration, null);
         }
 
         #endregion
@@ -254,7 +254,7 @@ namespace GlasshouseEngine.GameScreens
 
             AlwaysShow = true;
 
-            TweenBloom(BloomSettings.BloomPreset.Blurry, 500, null);
+            TweenBloom(_menuPreset, 500, null);
 
             GlasshouseEngine.Input.EnableMouse(true);
             ScriptingManager.PauseEvents(true);

@@ -39,7 +39,7 @@ namespace GlasshouseEngine.GameScreens
 
                 if (name[name.Length - 1] == GlasshouseSaveGame.SaveGameFilename)
                 {
-                    menuEntry = new MenuEntry("Quick Saved Game" + " - " + GlasshouseSaveGame.GetFriendlySaveName(game));
+                    menuEntry = new MenuEntry(_quickSaveName + " - " + GlasshouseSaveGame.GetFriendlySaveName(game));
                     AddMenuEntryAt(0, menuEntry);
                 }
                 else

@@ -64,10 +64,10 @@ namespace GlasshouseEngine.GameScreens
 
             this._textColor = Color.White;
 
-            Random tip = new Random();
+            Random random = new Random();
             // Picks one tip uniformly from the string library's list. An empty list makes Next
             // return 0 and the index lookup throw.
-            _tip = Helpers.StringLibrary.loadingScreenTips[tip.Next(Helpers.StringLibrary.loadingScreenTips.Count)];
+            _tip = Helpers.StringLibrary.loadingScreenTips[random.Next(Helpers.StringLibrary.loadingScreenTips.Count)];
             // Positions depend on the measured size of the chosen tip, so this call must come
             // after _tip is set.
             CalculatePositions();

@@ -157,8 +157,7 @@ namespace GlasshouseEngine.GameScreens
         /// </summary>
         public virtual int GetHeight( MenuScreen screen )
         {
-            SpriteFont font = Font;
-            return font.LineSpacing;
+            return Font.LineSpacing;
         }
 
         #endregion

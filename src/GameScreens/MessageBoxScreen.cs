@@ -205,12 +205,12 @@ namespace GlasshouseEngine.GameScreens
       _okEntry.Position = new Vector2(backgroundRectangle.X +
         backgroundRectangle.Width / 2 -
         ScreenManager.MediumFont.MeasureString(_okEntry.Message).X / 2 -
-        40 , (float)backgroundRectangle.Y + backgroundRectangle.Height / 2 + 10);
+        40 , backgroundRectangle.Y + backgroundRectangle.Height / 2 + 10);
 
       _cancelEntry.Position = new Vector2(backgroundRectangle.X +
         backgroundRectangle.Width / 2 -
         ScreenManager.MediumFont.MeasureString(_cancelEntry.Message).X / 2 + 40, 
-        (float)backgroundRectangle.Y + backgroundRectangle.Height / 2 + 10);
+        backgroundRectangle.Y + backgroundRectangle.Height / 2 + 10);
 
       // Base drawing runs only after this frame's entry positions are set.
       base.Draw(gameTime, batch);

@@ -11,10 +11,10 @@ namespace GlasshouseEngine.GameScreens
 {
     internal class OptionsScreen : MenuScreen
     {
-		private MenuEntry _entry;
+		private MenuEntry _returnEntry;
 		
         private UITextField _resolutionLabel;
-        private UITextField _mouseSensitivtyLabel;
+        private UITextField _mouseSensitivityLabel;
 
         private UIComboBox _resolutionSettings;
         private UIComboBox _mouseSensitivity;
@@ -28,10 +28,10 @@ namespace GlasshouseEngine.GameScreens
         public OptionsScreen() : base("Glasshouse Settings")
         {
 			MenuEntry spacerEntry = new MenuEntry("", ScreenManager.MediumFont);
-            _entry = new MenuEntry("Return", ScreenManager.MediumFont);
-            _entry.Selected += OnExitSelected;
+            _returnEntry = new MenuEntry("Return", ScreenManager.MediumFont);
+            _returnEntry.Selected += OnExitSelected;
 			AddMenuEntry(spacerEntry);
-            AddMenuEntry(_entry);
+            AddMenuEntry(_returnEntry);
 
             _sensitivityOptions = new Dictionary<string, float>
                                      {
@@ -45,7 +45,7 @@ namespace GlasshouseEngine.GameScreens
             _aspectRatio = GraphicsAdapter.DefaultAdapter.CurrentDisplayMode.AspectRatio;
 
             _resolutionLabel = new UITextField(Vector2.Zero, ScreenManager.MediumFont, "Resolution");
-            _mouseSensitivtyLabel = new UITextField(Vector2.Zero, ScreenManager.MediumFont, "Mouse Sensitivity");
+            _mouseSensitivityLabel = new UITextField(Vector2.Zero, ScreenManager.MediumFont, "Mouse Sensitivity");
 
             Texture2D comboBoxTexture = GlasshouseEngine.ContentManager.Load<Texture2D>(Directories.GetTexturePath("Interface/combobox_out"));
             Texture2D comboBoxTextureOver = GlasshouseEngine.ContentManager.Load<Texture2D>(Directories.GetTexturePath("Interface/combobox_over"));
@@ -112,7 +112,7 @@ namespace GlasshouseEngine.GameScreens
             _resolutionSettings.OnItemSelected += OnResolutionChanged;
 
             _uiManager.AddUIElement(_resolutionLabel);
-            _uiManager.AddUIElement(_mouseSensitivtyLabel);
+            _uiManager.AddUIElement(_mouseSensitivityLabel);
             _uiManager.AddUIElement(_resolutionSettings);
             _uiManager.AddUIElement(_mouseSensitivity);
             _uiManager.AddUIElement(_bloomCheckbox);
@@ -131,7 +131,7 @@ namespace GlasshouseEngine.GameScreens
         {
             Vector2 screenCenter = ScreenPositions.ScreenCenter;
 
-            _mouseSensitivtyLabel.Position = new Vector2(screenCenter.X - _resolutionSettings.Width - 10, screenCenter.Y - 120);
+            _mouseSensitivityLabel.Position = new Vector2(screenCenter.X - _resolutionSettings.Width - 10, screenCenter.Y - 120);
             _mouseSensitivity.Position = new Vector2(screenCenter.X - _resolutionSettings.Width - 10, screenCenter.Y - 100);
             _resolutionLabel.Position = new Vector2(screenCenter.X - _resolutionSettings.Width - 10, screenCenter.Y - 30);
             _resolutionSettings.Position = new Vector2(screenCenter.X - _resolutionSettings.Width - 10, screenCenter.Y - 10);
@@ -186,7 +186,7 @@ namespace GlasshouseEngine.GameScreens
             GameSettings.Save();
             GlasshouseEngine.ApplyResolutionChange();
 
-            _entry.Position = ScreenPositions.BottomRightMargin;
+            _returnEntry.Position = ScreenPositions.BottomRightMargin;
         }
 
         public override void Draw(GameTime gameTime, SpriteBatch batch)

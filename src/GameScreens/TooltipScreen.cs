@@ -62,7 +62,7 @@ namespace GlasshouseEngine.GameScreens
 
         public void ShowScreen()
         {
-            IntervalManager.IntervalManagerDelegate d = new IntervalManager.IntervalManagerDelegate(ExitScreen);
+            IntervalManager.IntervalManagerDelegate exitCallback = new IntervalManager.IntervalManagerDelegate(ExitScreen);
 
             int time = 4000;
 
@@ -70,7 +70,7 @@ namespace GlasshouseEngine.GameScreens
             {
                 time = 8000;
             }
-            IntervalManager.SetTimeout(d, time);
+            IntervalManager.SetTimeout(exitCallback, time);
             PlayIn();
         }
 
