@@ -179,25 +179,25 @@ namespace GlasshouseEngine.Helpers
                     return false;
             }
 
-            int maxIMinI;
+            int hitAxis;
             if (tfirst > 0.0f)
             {
-                maxIMinI = IMin;
+                hitAxis = IMin;
                 fracOut = tfirst;
             }
             else
             {
-                maxIMinI = IMax;
+                hitAxis = IMax;
                 fracOut = tlast;
             }
 
             fracOut = MathHelper.Clamp(fracOut, 0.0f, 1.0f);
             posOut = seg.GetPoint(fracOut);
 
-            if (Vector3.Dot(matrixVec[maxIMinI], seg.Delta) > 0.0f)
-                normalOut = -matrixVec[maxIMinI];
+            if (Vector3.Dot(matrixVec[hitAxis], seg.Delta) > 0.0f)
+                normalOut = -matrixVec[hitAxis];
             else
-                normalOut = matrixVec[maxIMinI];
+                normalOut = matrixVec[hitAxis];
 
             return true;
         }

@@ -37,10 +37,10 @@ namespace GlasshouseEngine.Helpers
                 {
                     try
                     {
-                        object oldGameProgress = new XmlSerializer(ReturnType).Deserialize(stream);
-                        if (oldGameProgress != null)
+                        object loadedObject = new XmlSerializer(ReturnType).Deserialize(stream);
+                        if (loadedObject != null)
                         {
-                            returnObject = oldGameProgress;
+                            returnObject = loadedObject;
                         }
                     }
                     catch (InvalidOperationException)
@@ -59,10 +59,10 @@ namespace GlasshouseEngine.Helpers
             {
                 try
                 {
-                    object oldGameProgress = new XmlSerializer(ReturnType).Deserialize(stream);
-                    if (oldGameProgress != null)
+                    object loadedObject = new XmlSerializer(ReturnType).Deserialize(stream);
+                    if (loadedObject != null)
                     {
-                        returnObject = oldGameProgress;
+                        returnObject = loadedObject;
                     }
                 }
                 finally
@@ -75,7 +75,6 @@ namespace GlasshouseEngine.Helpers
 
         public static object Save(string fileName, Type ReturnType, object contents)
         {
-            string path = Path.Combine(StorageContainer.TitleLocation, fileName);
             FileStream stream = FileHelper.SaveGameContentFile(fileName);
             // Serialization errors are caught and only their inner exception is printed. The
             // stream is still closed, and contents is returned either way.

@@ -134,9 +134,7 @@ namespace GlasshouseEngine.Lights
                     MathHelper.ToRadians(rotation.X),
                     MathHelper.ToRadians(rotation.Z));
 
-                Vector3 d = Vector3.Transform(direction, mat);
-
-                return d;
+                return Vector3.Transform(direction, mat);
             }
             set
             {

@@ -183,11 +183,11 @@ namespace GlasshouseEngine.SceneObject
         
         // Book-keeping
         public bool AttachedToReciever { get; set; }
-        private JigLibX.Collision.MaterialProperties _matrialProperties; public JigLibX.Collision.MaterialProperties MaterialProps { 
-            get { return _matrialProperties; }
+        private JigLibX.Collision.MaterialProperties _materialProperties; public JigLibX.Collision.MaterialProperties MaterialProps { 
+            get { return _materialProperties; }
             set
             {
-                _matrialProperties = value;
+                _materialProperties = value;
                 if (_skin == null)
                 {
                     return;
@@ -195,7 +195,7 @@ namespace GlasshouseEngine.SceneObject
 
                 for (int i = _skin.NumPrimitives; i-- > 0; )
                 {
-                    _skin.SetMaterialProperties(i, _matrialProperties);
+                    _skin.SetMaterialProperties(i, _materialProperties);
                 }
             }
         
@@ -364,7 +364,7 @@ namespace GlasshouseEngine.SceneObject
                 attractPos = CameraManager.ActiveCamera.WeaponWorldMatrix(AttractionPoint).Translation;
             }
 
-            ApplyForce(attractPos, GlasshouseWeapon.MAX_AFFECT_RADIUS, (float)direction, Vector3.One);
+            ApplyForce(attractPos, GlasshouseWeapon.MAX_AFFECT_RADIUS, direction, Vector3.One);
             Body.Velocity *= 0.97f;
             Body.AngularVelocity *= 0.99f;
         }
@@ -377,7 +377,7 @@ namespace GlasshouseEngine.SceneObject
 
         public void AddBoundingBox(BoundingBox box, Vector3 rotation)
         {
-            AddBoundingBox(box, rotation, _matrialProperties);
+            AddBoundingBox(box, rotation, _materialProperties);
         }
 
         public void AddBoundingBox(BoundingBox box, MaterialProperties props)
@@ -463,7 +463,7 @@ namespace GlasshouseEngine.SceneObject
 
         private Vector3 SetMassOnPrimitive(float mass, Primitive prim)
         {
-            float inertiaTensorScale = 0.0f;
+            float primitiveMass = 0.0f;
             Vector3 CoM = Vector3.Zero;
             Matrix inertia = Matrix.Identity;
             
@@ -472,9 +472,9 @@ namespace GlasshouseEngine.SceneObject
                 PrimitiveProperties.MassTypeEnum.Mass,
                 mass);
 
-            prim.GetMassProperties(primProps, out inertiaTensorScale, out CoM, out inertia);
+            prim.GetMassProperties(primProps, out primitiveMass, out CoM, out inertia);
 
-            Body.Mass = inertiaTensorScale;
+            Body.Mass = primitiveMass;
             return CoM;
         }
 

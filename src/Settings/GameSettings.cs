@@ -111,7 +111,7 @@ namespace GlasshouseEngine.Settings
 
             _resolutions = new Dictionary<float, Dictionary<string, Vector2>>();
 
-            Dictionary<string, Vector2> resolutions169 = new 
+            Dictionary<string, Vector2> resolutions1610 = new 
                 Dictionary<string, Vector2>() { 
                     { 
                         "720 x 450", 
@@ -139,16 +139,16 @@ namespace GlasshouseEngine.Settings
                     }
                 };
 
-            _resolutions.Add(16.0f/10.0f, resolutions169);
+            _resolutions.Add(16.0f/10.0f, resolutions1610);
 
-            Dictionary<string, Vector2> resolutions1610 = new Dictionary<string, Vector2>();
+            Dictionary<string, Vector2> resolutions169 = new Dictionary<string, Vector2>();
 
-            resolutions1610.Add("848 x 480", new Vector2(848, 480));
-            resolutions1610.Add("1280 x 720", new Vector2(1280, 720));
-            resolutions1610.Add("1360 x 768", new Vector2(1360, 768));
-            resolutions1610.Add("1920 x 1080", new Vector2(1920, 1080));
+            resolutions169.Add("848 x 480", new Vector2(848, 480));
+            resolutions169.Add("1280 x 720", new Vector2(1280, 720));
+            resolutions169.Add("1360 x 768", new Vector2(1360, 768));
+            resolutions169.Add("1920 x 1080", new Vector2(1920, 1080));
 
-            _resolutions.Add(16.0f / 9.0f, resolutions1610);
+            _resolutions.Add(16.0f / 9.0f, resolutions169);
 
 
             Dictionary<string, Vector2> resolutions43 = new Dictionary<string, Vector2>() { 

@@ -42,7 +42,7 @@ namespace GlasshouseEngine.SceneObject.SceneGraph
         public override void Update( GameTime gameTime )
         {
             if ( SceneObject != null )
-                ( (IGlasshouseUpdateable)SceneObject ).Update( gameTime );
+                SceneObject.Update( gameTime );
         }
 
         /// <summary>

@@ -10,14 +10,14 @@ namespace GlasshouseEngine.UI.Controls
         private UITextField _label;
         private float _labelMargin = 8f;
         
-        public UICheckBox(Vector2 position, Texture2D texture, Texture2D checkedTextire, Texture2D highlightTexture, Texture2D disabledTexture)
+        public UICheckBox(Vector2 position, Texture2D texture, Texture2D checkedTexture, Texture2D highlightTexture, Texture2D disabledTexture)
             : base(position, texture, highlightTexture, disabledTexture)
         {
-            _checkedSprite = new UISprite(position, checkedTextire);
+            _checkedSprite = new UISprite(position, checkedTexture);
         }
 		
-        public UICheckBox(Vector2 position, Texture2D texture, Texture2D checkedTextire, Texture2D highlightTexture)
-            : this(position, texture, checkedTextire, highlightTexture, null)
+        public UICheckBox(Vector2 position, Texture2D texture, Texture2D checkedTexture, Texture2D highlightTexture)
+            : this(position, texture, checkedTexture, highlightTexture, null)
         {
         }
 

@@ -105,16 +105,16 @@ namespace GlasshouseEngine.UI.Controls {
 
 		private Texture2D GenerateBackgroundTexture(Color col) {
 			// One Color per pixel, so a 200x30 rect fills 6000 entries with col.
-			Color[] allwhite = new Color[_backgroundRect.Width * _backgroundRect.Height];
-			for (int i = 0; i < allwhite.Length; i++) {
-				allwhite[i] = col;
+			Color[] pixels = new Color[_backgroundRect.Width * _backgroundRect.Height];
+			for (int i = 0; i < pixels.Length; i++) {
+				pixels[i] = col;
 			}
 
 			Texture2D blankTexture = new Texture2D(GlasshouseEngine.Device, _backgroundRect.Width, _backgroundRect.Height, 1, TextureUsage.None, SurfaceFormat.Color);
 
 			// Writes all Width*Height colors over the full texture in one call.
 			blankTexture.SetData<Color>(0, new Rectangle(0, 0,
-			blankTexture.Width, blankTexture.Height), allwhite, 0, (blankTexture.Width * blankTexture.Height),
+			blankTexture.Width, blankTexture.Height), pixels, 0, (blankTexture.Width * blankTexture.Height),
 			SetDataOptions.Discard);
 
 			return blankTexture;
